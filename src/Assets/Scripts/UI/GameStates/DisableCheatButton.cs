@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class DisableCheatButton : MonoBehaviour
+{
+	void Awake ()
+	{
+        gameObject.SetActive(false);
+    }
+	
+	void Start ()
+	{
+	
+	}
+	
+	void Update ()
+	{
+	
+	}
+}
