@@ -735,6 +735,11 @@ public class ShootBase : MonoBehaviour, IPreloadable
         return Damage + (int)_buffList.TotalDamage();
     }
 
+    public void DoKnockback(GameObject bullet, GameObject target, float fx)
+    {
+        DoKnockback(bullet, target, fx, fx, 0.3f);
+    }
+
     public void DoKnockback(GameObject bullet, GameObject target, float fx, float fy, float dur)
     {
         float angle = bullet.getAngleTo(target) * Mathf.Deg2Rad;

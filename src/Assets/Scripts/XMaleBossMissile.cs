@@ -9,6 +9,7 @@ public class XMaleBossMissile : ShootBase
     private Object _particleHit;
     private Object _particleBlast;
     private Object _particleShoot;
+    private Sprite sprBullet;
 
     public void Activate(bool b)
     {

@@ -7,6 +7,7 @@ public class CrystalShoot : ShootBase {
 	private float _expScale;
 	private Object _particleHit;
 	private Object _particleBlast;
+	private Sprite _bulletSprite;
 		
 	//Preloads image assets used
 	protected override void preloadVirtual() {

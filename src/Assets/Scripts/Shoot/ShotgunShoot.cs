@@ -7,6 +7,7 @@ public class ShotgunShoot : ShootBase
 
     Object _particleDeflect;
     Object _particleHit;
+    private Sprite spriteBullet;
     List<GameObject> _deflected = new List<GameObject>();
     float _clampedAngle = 0.0f;
 

@@ -3,6 +3,7 @@ using UnityEngine;
 public class TronShoot : ShootBase
 {
 	Object _particleHit;
+	private Sprite aau;
 
 	override protected void preloadVirtual()
 	{

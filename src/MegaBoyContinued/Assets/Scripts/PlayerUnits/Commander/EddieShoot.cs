@@ -4,6 +4,7 @@ using System.Collections.Generic;
 public class EddieShoot : ShootBase
 {
     private Object _particleHit;
+    private Sprite aau;
     private Dictionary<Bullet, int> _bounces = new Dictionary<Bullet, int>();
     private Dictionary<Bullet, bool> _returning = new Dictionary<Bullet, bool>();
 

@@ -1,0 +1,4 @@
+// Imported by four weapon scripts; no type of it is used
+namespace AssemblyCSharp
+{
+}
