@@ -11,7 +11,13 @@ public abstract class GameTest : IDisposable
     {
         Host.Reset();
         GameManager.Instance.SelfDestruct();
+        SagaMapManager.Instance.SelfDestruct();
+        AchievementManager.Instance.init();
+        AssetManager.Instance.init();
+        DialogManager.Instance.Destroy();
         SaveManager.Instance.SelfDestruct();
+        CharacterScrollerHandler.LastSelectedChar = 0; CharacterScrollerHandler.LastListedChar = 1;
+        foreach (Type t in new[] { typeof(DailyManager), typeof(AnalyticsManager) }) t.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()

@@ -8,4 +8,186 @@ public static class Prefabs
     {
         Host.RegisterAsset("UI/GAv4", new GameObject("GAv4", typeof(GoogleAnalyticsV4)));
     }
+
+    // UI/Popup/PopupNotif, PopupConfirm: PopupConfirmHandler with Image/{Title, Text} and Dim.
+    public static GameObject Popup(string name)
+    {
+        var popup = new GameObject(name, typeof(RectTransform));
+        var image = new GameObject("Image", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+        image.transform.SetParent(popup.transform, false);
+        foreach (string text in new[] { "Title", "Text" })
+            new GameObject(text, typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(image.transform, false);
+        new GameObject("Dim", typeof(RectTransform), typeof(UnityEngine.UI.Button)).transform.SetParent(popup.transform, false);
+        popup.AddComponent<PopupConfirmHandler>();
+        return popup;
+    }
+
+    // UI/Dialog/Dialog: DialogBoxHandler (a button) with Dim and Box/{Avatar, Text, Arrow}.
+    public static void RegisterDialog()
+    {
+        var dialog = new GameObject("Dialog", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(GenericButton));
+        new GameObject("Dim", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform.SetParent(dialog.transform, false);
+        var box = new GameObject("Box", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+        box.transform.SetParent(dialog.transform, false);
+        new GameObject("Avatar", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform.SetParent(box.transform, false);
+        new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(box.transform, false);
+        new GameObject("Arrow", typeof(RectTransform)).transform.SetParent(box.transform, false);
+        dialog.AddComponent<DialogBoxHandler>();
+        Host.RegisterAsset("UI/Dialog/Dialog", dialog);
+    }
+
+    // Particles/GalakZ/StarPop: a particle burst that removes itself.
+    public static void RegisterStarPop()
+    {
+        Host.RegisterAsset("Particles/GalakZ/StarPop", new GameObject("StarPop", typeof(ParticleSystem), typeof(ParticleAutoDestroy)));
+    }
+
+    // A UI node at a path under parent ("A/B/C"), made of RectTransforms as needed, with the components on its last part.
+    public static GameObject Node(GameObject parent, string path, params System.Type[] components)
+    {
+        Transform t = parent.transform;
+        foreach (string part in path.Split('/'))
+        {
+            Transform child = t.Find(part);
+            if (child == null) (child = new GameObject(part, typeof(RectTransform)).transform).SetParent(t, false);
+            t = child;
+        }
+        foreach (System.Type c in components) t.gameObject.AddComponent(c);
+        return t.gameObject;
+    }
+
+    // UI/Popup/PopupShop: PopupShopHandler with Image/{Coins, Scroll View/Viewport/Content (ListPositionCtrl) with
+    // ShopSlot1-6/{Text, Button/Text}} and Spinner (hidden). The handler is added once registered: its Awake runs on the copy.
+    public static void RegisterPopupShop()
+    {
+        var shop = new GameObject("PopupShop", typeof(RectTransform));
+        Node(shop, "Image/Coins", typeof(UnityEngine.UI.Text));
+        Node(shop, "Spinner").SetActive(false);
+        for (int i = 1; i <= 6; i++)
+        {
+            Node(shop, "Image/Scroll View/Viewport/Content/ShopSlot" + i + "/Text", typeof(UnityEngine.UI.Text));
+            Node(shop, "Image/Scroll View/Viewport/Content/ShopSlot" + i + "/Button", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(GenericButton));
+            Node(shop, "Image/Scroll View/Viewport/Content/ShopSlot" + i + "/Button/Text", typeof(UnityEngine.UI.Text));
+        }
+        Node(shop, "Image/Scroll View/Viewport/Content", typeof(ListPositionCtrl));
+        Host.RegisterAsset("UI/Popup/PopupShop", shop);
+        shop.AddComponent<PopupShopHandler>();
+    }
+
+    // UI/Popup/PopupRate: PopupRateHandler (added once registered: its Awake may destroy the copy) with Image/{Title, Text} and Dim.
+    public static void RegisterPopupRate()
+    {
+        GameObject popup = Popup("PopupRate");
+        Object.DestroyImmediate(popup.GetComponent<PopupConfirmHandler>());
+        Host.RegisterAsset("UI/Popup/PopupRate", popup);
+        popup.AddComponent<PopupRateHandler>();
+    }
+
+    // Sprites/Lifebar/Lifebar: LifebarScript (added once registered: its Awake runs on the copy) with Dim, Ammo,
+    // Anchor_H/HP, Anchor_S/Shield, and the TextMeshes HP and SH, each with an Icon.
+    public static void RegisterLifebar()
+    {
+        var bar = new GameObject("Lifebar");
+        GameObject Child(GameObject parent, string name, params System.Type[] c) { var g = new GameObject(name, c); g.transform.SetParent(parent.transform, false); return g; }
+        Child(bar, "Dim", typeof(SpriteRenderer));
+        Child(bar, "Ammo");
+        Child(Child(bar, "Anchor_H"), "HP", typeof(SpriteRenderer));
+        Child(Child(bar, "Anchor_S"), "Shield", typeof(SpriteRenderer));
+        Child(Child(bar, "HP", typeof(TextMesh), typeof(MeshRenderer)), "Icon", typeof(SpriteRenderer));
+        Child(Child(bar, "SH", typeof(TextMesh), typeof(MeshRenderer)), "Icon", typeof(SpriteRenderer));
+        Host.RegisterAsset("Sprites/Lifebar/Lifebar", bar);
+        bar.AddComponent<LifebarScript>();
+    }
+
+    // UI/NotifIcon: a red-dot image.
+    public static void RegisterNotifIcon()
+    {
+        Host.RegisterAsset("UI/NotifIcon", new GameObject("NotifIcon", typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+    }
+
+    // Bullet (layer Bullets): SpriteRenderer, Animator (off), BoxCollider2D, CollisionControl2D (no collision mask) and
+    // Bullet (added once registered: its Awake finds the children on the copy), with Glow, Smoke and Trail; and what every
+    // ShootBase loads beside it: the Lifebar (its cooldown bar) and Ammo pip, the Reticle (ReticleAnimations with four arms
+    // and their Glow), the impacts Particles/AlienImpact (with Sparks) and Particles/GalakZ/EnemyBulletExp.
+    public static void RegisterBullet()
+    {
+        RegisterLifebar();
+        GameObject Child(GameObject parent, string name, params System.Type[] c) { var g = new GameObject(name, c); g.transform.SetParent(parent.transform, false); return g; }
+        var bullet = new GameObject("Bullet", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D));
+        bullet.layer = LayerMask.NameToLayer("Bullets");
+        bullet.GetComponent<Animator>().enabled = false;
+        bullet.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+        Child(bullet, "Glow", typeof(SpriteRenderer));
+        Child(bullet, "Smoke", typeof(ParticleSystem));
+        Child(bullet, "Trail", typeof(ParticleSystem));
+        Host.RegisterAsset("Bullet", bullet);
+        bullet.AddComponent<CollisionControl2D>();
+        bullet.AddComponent<Bullet>();
+        Host.RegisterAsset("Sprites/Lifebar/Ammo", new GameObject("Ammo", typeof(SpriteRenderer)));
+        var reticle = new GameObject("Reticle");
+        foreach (string arm in new[] { "Left", "Down", "Right", "Up" })
+            Child(Child(reticle, arm, typeof(SpriteRenderer)), "Glow", typeof(SpriteRenderer));
+        Host.RegisterAsset("Sprites/Reticle/Reticle", reticle);
+        reticle.AddComponent<ReticleAnimations>();
+        var impact = new GameObject("AlienImpact", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        Child(impact, "Sparks", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        Host.RegisterAsset("Particles/AlienImpact", impact);
+        Host.RegisterAsset("Particles/GalakZ/EnemyBulletExp", new GameObject("EnemyBulletExp", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+    }
+
+    // What Entity spawns on a death: Particles/disintegrate/Disintegrate (DisintegrateAnim), Coins (PickUpCoin) and PowerUp
+    // (PickupPowerup with its Icon), both moved by CollisionControl2D (added once registered), and UI/InGame/FloatingText.
+    public static void RegisterDrops()
+    {
+        Host.RegisterAsset("Particles/disintegrate/Disintegrate", new GameObject("Disintegrate", typeof(SpriteRenderer), typeof(DisintegrateAnim)));
+        var coin = new GameObject("Coins", typeof(SpriteRenderer), typeof(BoxCollider2D));
+        Host.RegisterAsset("Coins", coin);
+        coin.AddComponent<CollisionControl2D>();
+        coin.AddComponent<PickUpCoin>();
+        var power = new GameObject("PowerUp", typeof(SpriteRenderer), typeof(BoxCollider2D));
+        new GameObject("Icon", typeof(SpriteRenderer)).transform.SetParent(power.transform, false);
+        Host.RegisterAsset("PowerUp", power);
+        power.AddComponent<CollisionControl2D>();
+        power.AddComponent<PickupPowerup>();
+        Host.RegisterAsset("UI/InGame/FloatingText", new GameObject("FloatingText", typeof(TextMesh), typeof(MeshRenderer), typeof(FloatingTextScript)));
+    }
+
+    // Alien: the body GameManager.CreateAlien builds every alien on (tag Player, layer Players): a box moved by
+    // CollisionControl2D over the Obstacles layer, Entity (with its Lifebar), BuffList, AnimatorBase, PreloadInterface and
+    // CharControl (added once registered: their Awake runs on the copy); with the effects CharControl loads.
+    public static void RegisterAlien()
+    {
+        RegisterLifebar();
+        var alien = new GameObject("Alien", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D));
+        alien.tag = "Player";
+        alien.layer = LayerMask.NameToLayer("Players");
+        Host.RegisterAsset("Alien", alien);
+        alien.AddComponent<CollisionControl2D>().CollisionMask = 1 << LayerMask.NameToLayer("Obstacles");
+        Entity entity = alien.AddComponent<Entity>();
+        entity.health = 30;
+        entity.timeOut = -1f;
+        alien.AddComponent<BuffList>();
+        alien.AddComponent<AnimatorBase>();
+        alien.AddComponent<PreloadInterface>();
+        alien.AddComponent<CharControl>().MaxJumps = 1;
+        Host.RegisterAsset("WallJumpIndicator", new GameObject("WallJumpIndicator", typeof(SpriteRenderer)));
+        Host.RegisterAsset("Jetpack", new GameObject("Jetpack", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+        Host.RegisterAsset("Particles/GalakZ/AlienDeath", new GameObject("AlienDeath", typeof(ParticleSystem)));
+        var dust = new GameObject("JumpDust", typeof(ParticleSystem));
+        foreach (string child in new[] { "Direction", "SpriteBot", "SpriteDirection" })
+            new GameObject(child, typeof(ParticleSystem)).transform.SetParent(dust.transform, false);
+        Host.RegisterAsset("Particles/JumpDust/JumpDust", dust);
+    }
+
+    // UI/AchievementSlot (also CanvasUI's AchievementNotif): the texts, icon and bar AchievementManager.UpdatePrefab fills.
+    public static GameObject AchievementSlot()
+    {
+        var slot = new GameObject("AchievementSlot", typeof(RectTransform));
+        foreach (string name in new[] { "Name", "Description", "Icon", "Coins", "CoinsBG", "Progress", "Bar" })
+        {
+            bool image = name == "Icon" || name == "CoinsBG" || name == "Bar";
+            new GameObject(name, typeof(RectTransform), image ? typeof(UnityEngine.UI.Image) : typeof(UnityEngine.UI.Text)).transform.SetParent(slot.transform, false);
+        }
+        return slot;
+    }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using GAF.Core;
 
-public class PopupMovieSounds : MonoBehaviour
+public partial class PopupMovieSounds : MonoBehaviour
 {
 	public MovieSounds[] SoundList;
 

@@ -1,14 +1,18 @@
-// Stands in for UniAndroidPermission (sanukin39's Android runtime-permission plugin, early release): off Android every permission is granted.
+// Stands in for UniAndroidPermission (sanukin39's Android runtime-permission plugin, early release): every permission is granted unless the host refuses it.
 using System;
 
 public enum AndroidPermission { WRITE_EXTERNAL_STORAGE }
 
 public static class UniAndroidPermission
 {
-    public static bool IsPermitted(AndroidPermission permission) { return true; }
+    // For the host and tests: the user refuses the permission (the host's Reset grants it again).
+    public static bool Refused;
+
+    public static bool IsPermitted(AndroidPermission permission) { return !Refused; }
 
     public static void RequestPremission(AndroidPermission permission, Action onAllow, Action onDeny)
     {
-        if (onAllow != null) onAllow();
+        Action answer = Refused ? onDeny : onAllow;
+        if (answer != null) answer();
     }
 }

@@ -112,6 +112,8 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(_transform is RectTransform)) _transform.ReplaceWith(new RectTransform());
                 return _transform;
             }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (typeof(Component).IsAssignableFrom(req.m_Type0) && !_components.Any(x => req.m_Type0.IsInstanceOfType(x))) AddComponent(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (InScene && activeInHierarchy) Lifecycle.Awaken(c);
@@ -277,7 +279,7 @@ namespace UnityEngine
                     MethodInfo[] methods = Find(c.GetType(), name);
                     if (methods.Length == 0) continue;
                     received = true;
-                    MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == 1 && Accepts(x.GetParameters()[0].ParameterType, value))
+                    MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == 1 && hasValue && Accepts(x.GetParameters()[0].ParameterType, value))
                                    ?? methods.FirstOrDefault(x => x.GetParameters().Length == 0);
                     if (m == null) { Debug.LogError("Failed to call function " + name + " of class " + c.GetType().Name); continue; }
                     Host.Invoke(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
@@ -403,7 +405,15 @@ namespace UnityEngine
             }
             if (from is Behaviour fb) ((Behaviour)to).enabled = fb.enabled;
             foreach (FieldInfo f in Fields(from.GetType()))
-                f.SetValue(to, CopyValue(f.GetValue(from), map, false));
+                f.SetValue(to, CopyValue(f.GetValue(from) ?? SerializedEmpty(f), map, false));
+        }
+
+        // Unity serializes a game script's list or array field as an empty one, never null
+        static object SerializedEmpty(FieldInfo f)
+        {
+            if (f.DeclaringType.Assembly == StubAssembly) return null;
+            if (f.FieldType.IsArray) return Array.CreateInstance(f.FieldType.GetElementType(), 0);
+            return f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(f.FieldType) : null;
         }
 
         static object CopyValue(object value, Dictionary<object, object> map, bool top)

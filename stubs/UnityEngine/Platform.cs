@@ -38,12 +38,17 @@ namespace UnityEngine
 
     public static partial class Host
     {
+        // For the tests: the calls the game made through the Android bridge, in order.
+        public static readonly System.Collections.Generic.List<(string method, object[] args)> AndroidCalls = new System.Collections.Generic.List<(string, object[])>();
+
         // Puts Screen, Application and AudioListener.volume back to their defaults (part of Reset).
         internal static void ResetPlatform()
         {
             Screen.width = 1280; Screen.height = 720; Screen.dpi = 160f;
             Application.Reset();
             AudioListener.volume = 1f;
+            AndroidCalls.Clear();
+            UniAndroidPermission.Refused = false;
         }
     }
 
@@ -53,11 +58,12 @@ namespace UnityEngine
     }
 
     // The Android bridge does nothing here: calls return the type's default, and a blank object where an object is asked for.
+    // Each instance call is kept in Host.AndroidCalls (method name, then its arguments).
     public class AndroidJavaObject
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
+        public void Call(string methodName, params object[] args) { Host.AndroidCalls.Add((methodName, args)); }
+        public T Call<T>(string methodName, params object[] args) { Host.AndroidCalls.Add((methodName, args)); return Blank<T>(); }
         public T GetStatic<T>(string fieldName) { return Blank<T>(); }
         public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(); }
         static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
@@ -92,7 +98,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public RequireComponent(Type requiredComponent) { }
+        public readonly Type m_Type0;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -25,7 +25,7 @@ namespace UnityEngine.SceneManagement
             if (_pending == null) return;
             string next = _pending;
             _pending = null;
-            foreach (GameObject g in Host.Scene.Where(g => g.transform.parent == null).ToArray()) Host.DestroyNow(g);
+            foreach (GameObject g in Host.Scene.Where(g => g.InScene && g.transform.parent == null).ToArray()) Host.DestroyNow(g);
             _active = next;
             Debug.Log("[scene] " + next);
             Host.RaiseSceneLoaded(next);

@@ -249,5 +249,5 @@ public class DailyManager
 		DataMaskManager.SetEncryptedInt( DAILY_GAME_BOOST+"_CUR", CURRENT_GAMES );
 	}
 
-	public int GetGameBoostHour() { return System.DateTime.Today.Hour; }
+	public int GetGameBoostHour() { return System.DateTime.Now.Hour; }
 }

@@ -90,7 +90,7 @@ public class AudioManager : MonoBehaviour
 		if( SoundEnabled )
 		{
 			AudioListener.volume = 1f;
-			_bgm.Stop();
+			_bgm.Play();
 		}
 		else
 		{

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 
 public partial class CharControl
 {
-	//This function hands the lead to the next clone (up) or the last one (down); the leader joins the chain
+	//This function hands the lead to the next clone (up) or the last one (down); the leader joins the chain.
+	//A leader that has just swapped in does not swap again (the same press reaches it in the same frame)
 	public void cloneSwap(bool up)
 	{
-		if(CloneList.Count == 0)
+		if(CloneList.Count == 0 || _didSwap)
 		{
 			return;
 		}
