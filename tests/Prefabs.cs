@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 // The prefab objects the tests register at their Resources paths (prefabs are Unity assets, not in the source):
@@ -149,6 +150,7 @@ public static class Prefabs
         Host.RegisterAsset("PowerUp", power);
         power.AddComponent<CollisionControl2D>();
         power.AddComponent<PickupPowerup>();
+        Host.RegisterAsset("Particles/CoinGet", new GameObject("CoinGet", typeof(ParticleSystem)));
         Host.RegisterAsset("UI/InGame/FloatingText", new GameObject("FloatingText", typeof(TextMesh), typeof(MeshRenderer), typeof(FloatingTextScript)));
     }
 
@@ -170,6 +172,7 @@ public static class Prefabs
         alien.AddComponent<AnimatorBase>();
         alien.AddComponent<PreloadInterface>();
         alien.AddComponent<CharControl>().MaxJumps = 1;
+        alien.GetComponent<CharControl>().ReceivePlayerInput = true;
         Host.RegisterAsset("WallJumpIndicator", new GameObject("WallJumpIndicator", typeof(SpriteRenderer)));
         Host.RegisterAsset("Jetpack", new GameObject("Jetpack", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
         Host.RegisterAsset("Particles/GalakZ/AlienDeath", new GameObject("AlienDeath", typeof(ParticleSystem)));
@@ -189,5 +192,145 @@ public static class Prefabs
             new GameObject(name, typeof(RectTransform), image ? typeof(UnityEngine.UI.Image) : typeof(UnityEngine.UI.Text)).transform.SetParent(slot.transform, false);
         }
         return slot;
+    }
+
+    // Enemies/<Name>: a unit (tag Enemy, layer Enemies) with a sprite, a box moved by CollisionControl2D over the Obstacles
+    // layer, Entity, BuffList and AnimatorBase, then its AI and weapon (added once registered: their Awake runs on the copy);
+    // a Scout also holds its Warning text. With what the weapons load: Particles/EnemyShoot.
+    public static void RegisterEnemy(string path, int health, params System.Type[] components)
+    {
+        RegisterBullet();
+        Host.RegisterAsset("Particles/EnemyShoot", new GameObject("EnemyShoot", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+        var enemy = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(SpriteRenderer), typeof(BoxCollider2D));
+        enemy.tag = "Enemy";
+        enemy.layer = LayerMask.NameToLayer("Enemies");
+        if (System.Array.IndexOf(components, typeof(EnemyAIScoutRun)) >= 0)
+            new GameObject("Warning", typeof(TextMesh), typeof(MeshRenderer)).transform.SetParent(enemy.transform, false);
+        Host.RegisterAsset(path, enemy);
+        enemy.AddComponent<CollisionControl2D>().CollisionMask = 1 << LayerMask.NameToLayer("Obstacles");
+        Entity entity = enemy.AddComponent<Entity>();
+        entity.health = health;
+        entity.timeOut = -1f;
+        enemy.AddComponent<BuffList>();
+        enemy.AddComponent<AnimatorBase>();
+        foreach (System.Type c in components) enemy.AddComponent(c);
+    }
+
+    // What the aliens' weapons load beside the Bullet: the Atlases/Projectiles sprites and their particle prefabs
+    // (a ParticleSystem with its renderer, Sparks for the impacts' restyling).
+    public static void RegisterWeaponArt()
+    {
+        var sprites = new[] { "orb", "projectile_tank", "bomb_projectile", "razor_projectile", "projectile_tron" };
+        Host.RegisterAsset("Atlases/Projectiles", new Atlas { Items = System.Array.ConvertAll(sprites, n => (Object)new Sprite(n, new Vector2(0.5f, 0.3f))) });
+        foreach (string path in new[] { "Particles/LucyBlast", "Particles/LucyCharge", "Particles/LucySlam", "YellowExplosion", "EnergyBlast", "CrystalBlast", "FireBlast" })
+        {
+            var particle = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+            new GameObject("Sparks", typeof(ParticleSystem), typeof(ParticleSystemRenderer)).transform.SetParent(particle.transform, false);
+            Host.RegisterAsset(path, particle);
+        }
+    }
+
+    // What RoomManager.Generate instantiates (RoomBehaviour's Make* steps), over the stage's tile atlas Atlases/Stage1Tiles:
+    // RoomBackground, RoomWall / RoomDoor / Crate (boxes on Obstacles / Cover with WallProperties), RoomShadow, Destructible,
+    // LightFlare, Civilian, the traps (Traps/Spike, Blade, LaserVariable with its Beam, each hurting by ObstacleDamage), the
+    // pregenerated rooms (PregenRooms/Traps/Platform1-7 and the five PregenRooms/<Boss>BossEndless, each holding a child named
+    // after its prefab), the enemies and alarms (plain), the reactor, RescuedUnit, Entrance and ExitDoor (PickUpExit, Text).
+    public static void RegisterLevel()
+    {
+        RegisterDrops();
+        GameObject Box(string name, string layer, params System.Type[] c)
+        {
+            var g = new GameObject(name, c);
+            g.layer = LayerMask.NameToLayer(layer);
+            g.AddComponent<SpriteRenderer>();
+            g.AddComponent<BoxCollider2D>().size = Vector2.one;
+            return g;
+        }
+        string[] art = new[] { "corner", "left", "right", "light_0001", "light_0002", "light_flare", "Spike" }
+            .Concat(Enumerable.Range(1, 5).Select(i => "floor" + i)).Concat(Enumerable.Range(1, 3).Select(i => "crate" + i))
+            .Concat(Enumerable.Range(1, 4).SelectMany(d => Enumerable.Range(0, 4).Select(k => "dest_00" + d + k))).ToArray();
+        Host.RegisterAsset("Atlases/Stage1Tiles", new Atlas { Items = art.Select(n => new Sprite(n, Vector2.one)).ToArray() });
+        Host.RegisterAsset("RoomBackground", new GameObject("RoomBackground", typeof(SpriteRenderer)));
+        Host.RegisterAsset("RoomWall", Box("RoomWall", "Obstacles", typeof(WallProperties)));
+        Host.RegisterAsset("RoomDoor", Box("RoomDoor", "Obstacles", typeof(WallProperties)));
+        Host.RegisterAsset("Crate", Box("Crate", "Cover", typeof(CoverPlayer)));
+        Host.RegisterAsset("RoomShadow", new GameObject("RoomShadow", typeof(SpriteRenderer)));
+        Host.RegisterAsset("Destructible", new GameObject("Destructible", typeof(SpriteRenderer), typeof(DestructibleLife), typeof(CameraParallax)));
+        Host.RegisterAsset("LightFlare", new GameObject("LightFlare", typeof(SpriteRenderer)));
+        GameObject civilian = Box("Civilian", "Default", typeof(CollisionControl2D), typeof(AnimatorBase));
+        Host.RegisterAsset("Civilian", civilian);
+        civilian.AddComponent<PickUpCivilian>();
+        GameObject spike = new GameObject("Spike", typeof(SpriteRenderer));
+        Box("Hit", "Traps", typeof(ObstacleDamage)).transform.SetParent(spike.transform, false);
+        Host.RegisterAsset("Traps/Spike", spike);
+        Host.RegisterAsset("Traps/Blade", Box("Blade", "Traps", typeof(DragonBonesSprite), typeof(ObstacleMove), typeof(ObstacleDamage)));
+        GameObject laser = new GameObject("LaserVariable", typeof(DragonBonesSprite));
+        Box("Beam", "Traps", typeof(ObstacleDamage)).transform.SetParent(laser.transform, false);
+        Host.RegisterAsset("Traps/LaserVariable", laser);
+        laser.AddComponent<ObstacleLaser>();
+        GameObject Pregen(string path, Vector2 size)
+        {
+            var room = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(BoxCollider2D));
+            new GameObject("Static").transform.SetParent(room.transform, false);
+            new GameObject(room.name).transform.SetParent(room.transform, false);
+            Host.RegisterAsset(path, room);
+            RoomBehaviour rb = room.AddComponent<RoomBehaviour>();
+            rb.Pregenerated = true;
+            rb.Size = size;
+            return room;
+        }
+        for (int i = 1; i <= 7; i++) Pregen("PregenRooms/Traps/Platform" + i, new Vector2(20, 8));
+        foreach (string boss in new[] { "Drone", "Hunter", "Mech", "Gunship", "Xeno" }) Pregen("PregenRooms/" + boss + "BossEndless", new Vector2(28, 12));
+        foreach (string e in new[] { "Scout", "Soldier", "Tank", "Alarm", "AlarmDrone", "AlarmLaser" }) RegisterEnemy("Enemies/" + e, 10);
+        RegisterEnemy("Sprites/Reactor/Reactor", 10);
+        Host.RegisterAsset("RescuedUnit", Box("RescuedUnit", "Default", typeof(CollisionControl2D)));
+        Host.RegisterAsset("Entrance", new GameObject("Entrance", typeof(SpriteRenderer)));
+        GameObject exit = Box("ExitDoor", "Default");
+        new GameObject("Text", typeof(TextMesh), typeof(MeshRenderer)).transform.SetParent(exit.transform, false);
+        Host.RegisterAsset("ExitDoor", exit);
+        exit.AddComponent<PickUpExit>();
+    }
+
+    // UI/InGame/RandomMissionUI (RandomMissionUILoader): CanvasGamepad/{Controls (VirtualPadHandler), Joy}; CanvasUI
+    // (GamePauseHandler, GameOverHandler) with Power List/Text; CanvasTransition (LoadingTransition, doors and LoadingFade/
+    // {Dim, Text, Bar, BarBG}) with Clear and Popup/{PowerUpPopup, PausePopup, GameOverPopup/{Score, Best}/{Level, Coins},
+    // PostStoryPopup, PreAchievements}. Handlers are added once registered.
+    public static void RegisterRandomMissionUI()
+    {
+        var ui = new GameObject("RandomMissionUI");
+        GameObject gamepad = Node(ui, "CanvasGamepad", typeof(Canvas));
+        Node(ui, "CanvasGamepad/Joy");
+        GameObject canvasUI = Node(ui, "CanvasUI", typeof(Canvas));
+        GameObject powerList = Node(ui, "CanvasUI/Power List/Text").transform.parent.gameObject;
+        GameObject transition = Node(ui, "CanvasTransition", typeof(Canvas));
+        foreach (string popup in new[] { "PowerUpPopup", "PostStoryPopup", "PreAchievements", "PausePopup/Image/Sound/Image", "PausePopup/Image/Controls/Image" })
+            Node(ui, "CanvasTransition/Popup/" + popup, typeof(UnityEngine.UI.Image));
+        foreach (string text in new[] { "Score/Level", "Score/Coins", "Best/Level", "Best/Coins" })
+            Node(ui, "CanvasTransition/Popup/GameOverPopup/" + text, typeof(UnityEngine.UI.Text));
+        foreach (string part in new[] { "Dim", "Text", "Bar", "BarBG" })
+            Node(ui, "CanvasTransition/LoadingFade/" + part, typeof(UnityEngine.UI.Image));
+        Node(ui, "CanvasTransition/Clear");
+        Host.RegisterAsset("UI/InGame/RandomMissionUI", ui);
+        Node(gamepad, "Controls", typeof(VirtualPadHandler));
+        canvasUI.AddComponent<GamePauseHandler>();
+        canvasUI.AddComponent<GameOverHandler>();
+        powerList.AddComponent<PowerListHandler>();
+        LoadingTransition doors = transition.AddComponent<LoadingTransition>();
+        doors.DoorLeft = Node(transition, "DoorLeft", typeof(UnityEngine.UI.Image));
+        doors.DoorRight = Node(transition, "DoorRight", typeof(UnityEngine.UI.Image));
+        doors.FadeLoad = Node(transition, "LoadingFade", typeof(UnityEngine.UI.Image));
+    }
+
+    // UI/Popup/PopupContinue: PopupContinueHandler and AppAds (added once registered) with Image/Ads (the video button)
+    // and UICoins/{Coins, BuyCoins}.
+    public static void RegisterPopupContinue()
+    {
+        var popup = new GameObject("PopupContinue", typeof(RectTransform));
+        Node(popup, "Image/Ads", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(GenericButton));
+        Node(popup, "UICoins/Coins", typeof(UnityEngine.UI.Text));
+        Node(popup, "UICoins/BuyCoins", typeof(UnityEngine.UI.Button));
+        Host.RegisterAsset("UI/Popup/PopupContinue", popup);
+        popup.AddComponent<AppAds>();
+        popup.AddComponent<PopupContinueHandler>();
     }
 }

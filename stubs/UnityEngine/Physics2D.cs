@@ -6,6 +6,10 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
+        // Every collider made, in creation order: the queries scan these rather than the whole scene
+        internal static readonly List<Collider2D> All = new List<Collider2D>();
+        public Collider2D() { All.Add(this); }
+
         public Vector2 offset { get; set; }
         public bool isTrigger { get; set; }
         internal virtual Vector2 LocalSize { get { return Vector2.zero; } }
@@ -120,8 +124,8 @@ namespace UnityEngine
         // Enabled colliders of active scene objects on the mask's layers, in scene order.
         static List<Collider2D> Colliders(int layerMask)
         {
-            return Host.Scene.Where(g => g.InScene && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
-                .SelectMany(g => g._components.OfType<Collider2D>()).Where(c => c.enabled && !c._destroyed).ToList();
+            Collider2D.All.RemoveAll(c => c._destroyed);
+            return Collider2D.All.Where(c => c.enabled && c.gameObject.InScene && (layerMask & (1 << c.gameObject.layer)) != 0 && c.gameObject.activeInHierarchy).ToList();
         }
 
         static Collider2D[] Overlap(int layerMask, System.Func<Bounds, bool> test) { return Colliders(layerMask).Where(c => test(c.bounds)).ToArray(); }
@@ -159,15 +163,16 @@ namespace UnityEngine
         internal static void StepTriggers()
         {
             List<Collider2D> all = Colliders(~0);
+            Bounds[] boxes = all.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             var entered = new List<(Collider2D, Collider2D)>();
+            List<int> triggers = Enumerable.Range(0, all.Count).Where(k => all[k].isTrigger).ToList();
             for (int i = 0; i < all.Count; i++)
-                for (int j = i + 1; j < all.Count; j++)
+                foreach (int j in all[i].isTrigger ? Enumerable.Range(i + 1, all.Count - i - 1) : triggers.Where(k => k > i))
                 {
                     Collider2D a = all[i], b = all[j];
-                    if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject) continue;
-                    Bounds ab = a.bounds;
-                    if (!Touch(ab.min, ab.max, b.bounds)) continue;
+                    if (a.gameObject == b.gameObject) continue;
+                    if (!Touch(boxes[i].min, boxes[i].max, boxes[j])) continue;
                     now.Add((a, b));
                     if (!_touching.Contains((a, b))) entered.Add((a, b));
                 }

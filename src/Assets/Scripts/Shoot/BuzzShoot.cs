@@ -208,7 +208,7 @@ public class BuzzShoot : ShootBase {
 
 		//If target gets found, bounce the bullet's velocity direction towards it
 		LeanTween.delayedCall(0.1f, () => {
-			if (bounceTarget != null) {
+			if (bounceTarget != null && bullet != null) {
 				Vector3 bulletPos = bullet.gameObject.transform.position + (Vector3)TargetFunctions.getSpriteOffset(bullet.gameObject);
 				Vector3 targetPos = bounceTarget.transform.position + (Vector3)TargetFunctions.getSpriteOffset(bounceTarget);
 				float angle = Mathf.Atan2(targetPos.y - bulletPos.y, targetPos.x - bulletPos.x);
