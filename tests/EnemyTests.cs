@@ -135,6 +135,26 @@ public class EnemyTests : GameTest
         Assert.Equal(health, Health(enemy));
     }
 
+    // The tank lobs its shell (speed 4 at its aim, plus 0.65 of the jump of a 2 high, 1.5 s arc): over a player within
+    // about 8 of its muzzle, down on one 10 away; 5 + 5 a TankLevel, and its health + 5 for each 3 of LevelScale.
+    [Fact]
+    public void TankLobsItsShellOntoAFarPlayer()
+    {
+        GameManager gm = GameManager.Instance;
+        gm.CurrentSector = 2;
+        gm.CurrentLevel = 6;
+        gm.TankLevel = 1;
+        GameObject alien = Stage(3.5f);
+        Prefabs.RegisterEnemy("Enemies/Tank", 20, typeof(EnemyAIWalk), typeof(TankShoot));
+        GameObject tank = Spawn("Enemies/Tank", -7f);
+        int before = Health(alien);
+
+        Assert.True(RunUntil(() => Health(alien) < before, 4f));
+        Assert.Equal(before - 10, Health(alien));
+        Assert.True(Velocity(alien).x > 0f);
+        Assert.Equal(30, Health(tank));
+    }
+
     // A chaser that has seen the player come within 3 stops; when the player gets away it jumps after it.
     [Fact]
     public void ChaserJumpsAfterThePlayer()
@@ -303,5 +323,56 @@ public class EnemyTests : GameTest
         Host.RunSeconds(2f);
         Assert.Equal(2, Room.GetComponentsInChildren<EnemyAIWalk>().Length);
         Assert.Equal(2, Room.EnemyCount);
+    }
+
+    // An alarm as the room builds it (hovering: no gravity) at (x, 2.5), with its VisionMesh (range 8; its first look, at
+    // its start, is along 0°, then the cone turns on from 250°) and its gun.
+    static GameObject Alarm(string path, System.Type weapon, float x)
+    {
+        Prefabs.RegisterEnemy(path, 20, typeof(VisionMesh), weapon);
+        ((GameObject)Resources.Load(path)).GetComponent<VisionMesh>().StartAngle = 250f;
+        GameObject alarm = Spawn(path, x, 2.5f);
+        alarm.GetComponent<CollisionControl2D>().setUseGravity(false);
+        return alarm;
+    }
+
+    // An alarm whose cone locks on the player stepping in under it fires at it and hurts it: the laser straight, the drone
+    // a shell lobbed up by its jump speed; 10 + 5 an AlarmLevel, its health + 3 for each 3 of LevelScale.
+    [Theory]
+    [InlineData("Enemies/AlarmLaser", typeof(AlarmLaserShoot))]
+    [InlineData("Enemies/AlarmDrone", typeof(AlarmDroneShoot))]
+    public void AlarmFiresAtThePlayerItLocksOnAndHurtsIt(string path, System.Type weapon)
+    {
+        GameManager gm = GameManager.Instance;
+        gm.CurrentSector = 2;
+        gm.CurrentLevel = 6;
+        gm.AlarmLevel = 1;
+        GameObject alien = Stage(-7f);
+        GameObject alarm = Alarm(path, weapon, 0f);
+        int before = Health(alien);
+        Host.RunFrame();
+        alien.transform.position = new Vector3(0f, 0.5f, 0f);
+
+        Assert.True(RunUntil(() => Health(alien) < before, 4f));
+        Assert.Equal(before - 15, Health(alien));
+        Assert.Equal(26, Health(alarm));
+    }
+
+    // The cone locks on the player inside it (OnVisionLocked) and the gun fires, not before, though the player was in the
+    // gun's own range (18); once the lock's 2 s are over, a player gone beyond the cone's range (8.5) is lost
+    // (OnVisionLost) and the gun falls silent.
+    [Fact]
+    public void AlarmConeLocksOnThePlayerInsideAndLosesItWhenItLeaves()
+    {
+        GameObject alien = Stage(7f);
+        Alarm("Enemies/AlarmLaser", typeof(AlarmLaserShoot), -4f);
+        System.Func<bool> firing = () => GameObject.Find("GameStage").GetComponentsInChildren<Bullet>().Length > 0;
+        Assert.False(RunUntil(firing, 1f));
+        alien.transform.position = new Vector3(-4f, 0.5f, 0f);
+        Assert.True(RunUntil(firing, 1.5f));
+
+        alien.transform.position = new Vector3(7f, 0.5f, 0f);
+        Host.RunSeconds(6.5f);   // the lock's 2 s, then the shots on their way (4 s)
+        Assert.False(RunUntil(firing, 3f));
     }
 }

@@ -62,6 +62,9 @@ public class LevelTests : GameTest
         Assert.NotNull(list.Last().transform.Find("Exit"));
         Assert.Equal(list[0].transform.Find("Entrance").position, GameManager.Instance.LastCheckpoint);
         Assert.True(rooms.EnemiesCurrent >= 3);
+        Assert.Equal("Atlases/Stage1Tiles", rooms.TileAtlas);
+        Assert.Equal("outerBackground", GameObject.Find("CanvasBackground").transform.Find("Image").GetComponent<Image>().sprite.name);
+        Assert.Equal("roomBackground", GameObject.Find("Backgrounds").transform.Find("roomQuad").GetComponent<MeshRenderer>().material.mainTexture.name);
 
         Host.RunSeconds(1f);
         int waiting = rooms.GetComponentsInChildren<RoomSpawnRuntime>().Length;
@@ -102,11 +105,14 @@ public class LevelTests : GameTest
         if (allowed.Length > 0) Assert.Contains(allowed.Last(), kinds);
     }
 
-    // Play scene: camera, music, stage with a floor (top y = 0), the HUD power list, and the starter alien (6: unarmed) at (0, 1).
-    static GameObject Play(int seed = 1)
+    // Play scene: camera, music, stage with a floor (top y = 0), the HUD power list, and the starter alien (6: unarmed;
+    // 0: Eddie, with his gun) at (0, 1).
+    static GameObject Play(int seed = 1, bool popups = false, int starter = 6)
     {
         Prefabs.Register();
         Prefabs.RegisterAlien();
+        Prefabs.RegisterBullet();
+        Prefabs.RegisterWeaponArt();
         Prefabs.RegisterLevel();
         Host.SetActiveScene(GameManager.GAME_SCENE);
         Host.Seed(seed);
@@ -127,12 +133,28 @@ public class LevelTests : GameTest
             Host.RegisterAsset(fx, new GameObject(fx, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
         GameObject list = Prefabs.Node(new GameObject("CanvasUI", typeof(RectTransform)), "Power List");
         Prefabs.Node(list, "Text");
+        if (popups)
+        {
+            Object.DestroyImmediate(list.transform.parent.gameObject);
+            Prefabs.RegisterRandomMissionUI();
+            var ui = (GameObject)Object.Instantiate(AssetManager.Instance.Load("UI/InGame/RandomMissionUI"));
+            list = GameObject.Find("CanvasUI").transform.Find("Power List").gameObject;
+            GameObject.Find("CanvasUI").AddComponent<PowerUpScreenHandler>();
+            for (int i = 1; i <= 3; i++)
+            {
+                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(EventTrigger));
+                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
+                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
+            }
+            Host.RegisterAsset("RescueParticle", new GameObject("RescueParticle", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+        }
         var icon = new GameObject("PowerIcon", typeof(RectTransform));
         Prefabs.Node(icon, "Icon", typeof(Image));
         Prefabs.Node(icon, "Ammo/Text", typeof(Text));
-        list.AddComponent<PowerListHandler>().Prefab = icon;
+        (list.GetComponent<PowerListHandler>() ?? list.AddComponent<PowerListHandler>()).Prefab = icon;
+        Host.RunFrame();   // the scene's objects start before the party comes in
         GameManager.Instance.LastCheckpoint = new Vector3(0f, 1f, 0f);
-        GameManager.Instance.SetStarter(6);
+        GameManager.Instance.SetStarter(starter);
         GameManager.Instance.ContinueAlien();
         Host.RunFrame();
         return cam.GetComponent<CameraTarget>().targetObject;
@@ -289,5 +311,123 @@ public class LevelTests : GameTest
         GameObject exit = Spawn("ExitDoor", alien.transform.position + new Vector3(distance, 0f, 0f));
         Host.RunSeconds(0.5f);
         Assert.Equal(armed ? LocalizableText.getLocalTextAt("exit_ready") : "", exit.GetComponentInChildren<TextMesh>().text ?? "");
+    }
+
+    // A rescue capsule touched opens the power-up screen with three different choices, none an alien in the party or
+    // locked; choosing one (here a stat) applies it to the leader, lists it in the HUD, and the game goes on.
+    [Fact]
+    public void ARescueCapsuleOffersThreePowersAndChoosingOneAppliesAndListsIt()
+    {
+        GameObject alien = Play(1, popups: true);
+        var capsule = new GameObject("RescuedUnit", typeof(SpriteRenderer), typeof(Animator));
+        capsule.transform.position = alien.transform.position;
+        capsule.AddComponent<PickUpSelection>();
+        Host.RunSeconds(0.5f);
+
+        Transform popup = GameObject.Find("CanvasTransition").transform.Find("Popup").Find("PowerUpPopup");
+        Assert.True(popup.gameObject.activeInHierarchy);
+        string[] texts = Enumerable.Range(1, 3).Select(i => popup.Find("Selection" + i).Find("Text").GetComponent<Text>().text).ToArray();
+        Assert.Equal(3, texts.Distinct().Count());
+        string rescue = LocalizableText.getLocalTextAt("power_rescue");
+        Assert.DoesNotContain(rescue + SaveManager.Instance.CharData[6].name, texts);
+        Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_UPGRADES].progress);
+
+        // alien 6 carries no weapon: pick a power that is not a weapon stat
+        string[] bodyPowers = new[] { "power_health", "power_shield", "power_coins", "power_jump" }.Select(LocalizableText.getLocalTextAt).ToArray();
+        int pick = System.Array.FindIndex(texts, bodyPowers.Contains) + 1;
+        Assert.True(pick > 0);
+        popup.Find("Selection" + pick).GetComponent<EventTrigger>().Fire(EventTriggerType.PointerClick);
+        Host.RunSeconds(0.5f);
+        BuffBase buff = alien.GetComponent<BuffList>().GetBuffWithGenericName(texts[pick - 1]);
+        Assert.NotNull(buff);
+        Assert.Equal(1, buff.GenericBonus);
+        Transform listed = GameObject.Find("CanvasUI").transform.Find("Power List");
+        Assert.Contains(listed.GetComponentsInChildren<Text>(), t => t.text == buff.DisplayText);
+        Assert.False(popup.gameObject.activeInHierarchy);
+    }
+
+    // The Selection (1-3) of the power-up screen whose text starts with one of the keys' texts, or 0.
+    static int Choice(Transform popup, params string[] keys)
+    {
+        return 1 + System.Array.FindIndex(Enumerable.Range(1, 3).Select(i => popup.Find("Selection" + i).Find("Text").GetComponent<Text>().text).ToArray(),
+            t => keys.Any(k => t.StartsWith(LocalizableText.getLocalTextAt(k))));
+    }
+
+    // A jump (space) beside the armed exit ends the stage: time slows to half and the stage counts. At endless level 3
+    // ((3 + 1) % 4 == 0) the power-up screen opens at the exit 0.66 s later, and the level ends once a power is chosen.
+    [Fact]
+    public void AJumpBesideTheArmedExitEndsTheStageAndEveryFourthEndlessLevelOffersPowersFirst()
+    {
+        GameObject alien = Play(1, popups: true, starter: 0);   // Eddie's gun takes any power offered
+        GameManager.Instance.CurrentLevel = 3;
+        Transform popup = GameObject.Find("CanvasTransition").transform.Find("Popup");
+        popup.gameObject.SetActive(false);
+        Spawn("ExitDoor", alien.transform.position + new Vector3(0.5f, 0f, 0f));
+        Host.RunSeconds(0.5f);
+        Host.SetKey("space", true);
+        Host.RunFrame();
+        Host.SetKey("space", false);
+        Assert.Equal(0.5f, Time.timeScale);
+        Host.RunFrame();
+        Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_STAGES].progress);
+
+        Host.RunSeconds(1.5f);
+        Assert.True(popup.Find("PowerUpPopup").gameObject.activeInHierarchy);
+        Assert.Equal(3, GameManager.Instance.CurrentLevel);
+        popup.Find("PowerUpPopup").Find("Selection1").GetComponent<EventTrigger>().Fire(EventTriggerType.PointerClick);
+        Host.RunSeconds(0.5f);
+        Assert.Equal(4, GameManager.Instance.CurrentLevel);
+    }
+
+    // With alien 1 unlocked too (0 is from the start), the screen offers to rescue one not in the party: choosing it builds
+    // the alien (CreateAlien) at the leader and chains it (CloneAdd); the party grows.
+    [Fact]
+    public void ChoosingARescueBringsTheAlienIntoTheParty()
+    {
+        SaveManager.Instance.SetUnitUnlocked(1, true);
+        GameObject alien = Play(7, popups: true);
+        var capsule = new GameObject("RescuedUnit", typeof(SpriteRenderer), typeof(Animator));
+        capsule.transform.position = alien.transform.position;
+        capsule.AddComponent<PickUpSelection>();
+        Host.RunSeconds(0.5f);
+
+        Transform popup = GameObject.Find("CanvasTransition").transform.Find("Popup").Find("PowerUpPopup");
+        int pick = Choice(popup, "power_rescue");
+        Assert.True(pick > 0);
+        string text = popup.Find("Selection" + pick).Find("Text").GetComponent<Text>().text;
+        popup.Find("Selection" + pick).GetComponent<EventTrigger>().Fire(EventTriggerType.PointerClick);
+        Host.RunSeconds(0.5f);
+
+        GameObject rescued = Assert.Single(alien.GetComponent<CharControl>().CloneList);
+        int index = rescued.GetComponent<CharControl>().DataIndex;
+        Assert.Equal(LocalizableText.getLocalTextAt("power_rescue") + SaveManager.Instance.CharData[index].name, text);
+        Assert.Equal(new List<int> { 6, index }, GameManager.Instance.AlienIndices());
+        Assert.True(rescued.activeInHierarchy);
+        Assert.Equal(alien.transform.position.x, rescued.transform.position.x, 0);
+    }
+
+    // A dropped power-up (its kind rolled at Start: the seed picks it) is taken by the leader once ready: HEALTH heals,
+    // the others add their buff.
+    [Theory]
+    [InlineData(1, null)]
+    [InlineData(3, typeof(RapidFireBuff))]
+    [InlineData(0, typeof(InterceptorBuff))]
+    [InlineData(2, typeof(SeekerBuff))]
+    public void ADroppedPowerUpHealsOrAddsItsBuff(int seed, System.Type buff)
+    {
+        GameObject alien = Play(1, starter: 0);
+        Entity life = alien.GetComponent<Entity>();
+        int full = life.GetHealth();
+        life.TakeDamage(10, null, new GameObject("Soldier"));
+        int hurt = life.GetHealth();
+        Host.Seed(seed);
+        Spawn("PowerUp", alien.transform.position);
+        Host.RunSeconds(1.5f);
+
+        Assert.Empty(GameObject.Find("GameStage").GetComponentsInChildren<PickupPowerup>());
+        Assert.Equal(buff == null ? full : hurt, life.GetHealth());
+        foreach (System.Type t in new[] { typeof(RapidFireBuff), typeof(InterceptorBuff), typeof(SeekerBuff) })
+            Assert.Equal(t == buff, alien.GetComponents<MonoBehaviour>().Any(c => c.GetType() == t));
+        Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_MODS].progress);
     }
 }

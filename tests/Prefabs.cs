@@ -285,7 +285,7 @@ public static class Prefabs
         RegisterEnemy("Sprites/Reactor/Reactor", 10);
         Host.RegisterAsset("RescuedUnit", Box("RescuedUnit", "Default", typeof(CollisionControl2D)));
         Host.RegisterAsset("Entrance", new GameObject("Entrance", typeof(SpriteRenderer)));
-        GameObject exit = Box("ExitDoor", "Default");
+        GameObject exit = Box("ExitDoor", "Destructibles");   // where CharControl's jump looks for it
         new GameObject("Text", typeof(TextMesh), typeof(MeshRenderer)).transform.SetParent(exit.transform, false);
         Host.RegisterAsset("ExitDoor", exit);
         exit.AddComponent<PickUpExit>();
