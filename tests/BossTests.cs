@@ -1,21 +1,13 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Prefabs;
 
 // The six bosses and their arena: each boss as the level holds it (a child of its room, tag Enemy on the Enemies layer, a box
 // moved by CollisionControl2D, Entity, AnimatorSheet, BossForceField, its weapons and movement beside its phases script, which
 // looks them up with GetComponent, and the children it Finds), with the player alien spawned by the game in reach.
 public class BossTests : GameTest
 {
-    static GameObject Box(string name, string layer, float x, float y, float w, float h)
-    {
-        var box = new GameObject(name, typeof(BoxCollider2D));
-        box.layer = LayerMask.NameToLayer(layer);
-        box.transform.position = new Vector3(x, y, 0f);
-        box.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return box;
-    }
-
     // The game scene (camera, stage, CanvasUI with the Power List and BossLife, CanvasTransition with Warning, the effects the
     // bosses load) and an arena room (Rooms layer, x -15..15, y -1..21, its origin on the floor at the left as the bosses'
     // RoomCenter (28, 5) takes it) with a floor (top y = 0) and walls; the starter alien spawned at (0, 2), given 1000 health.
@@ -25,15 +17,7 @@ public class BossTests : GameTest
         Prefabs.RegisterAlien();
         Prefabs.RegisterBullet();
         Prefabs.RegisterDrops();
-        GameManager.Instance.GameStarted = true;
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget));
-        cam.tag = "MainCamera";
-        new GameObject("AudioManager", typeof(AudioManager));
-        new GameObject("GameStage");
-        var canvas = new GameObject("CanvasUI");
-        var powerList = new GameObject("Power List", typeof(PowerListHandler));
-        powerList.transform.SetParent(canvas.transform);
-        new GameObject("Text").transform.SetParent(powerList.transform);
+        GameObject canvas = PlayScene();
         GameObject life = Prefabs.Node(canvas, "BossLife");
         Prefabs.Node(life, "Window/HP", typeof(UnityEngine.UI.Image));
         Prefabs.Node(life, "Window/SH", typeof(UnityEngine.UI.Image));
@@ -54,7 +38,7 @@ public class BossTests : GameTest
         GameManager.Instance.LastCheckpoint = new Vector3(0f, 2f, 0f);
         GameManager.Instance.SetStarter(6);
         GameManager.Instance.ContinueAlien();
-        Entity player = cam.GetComponent<CameraTarget>().targetObject.GetComponent<Entity>();
+        Entity player = Camera.main.GetComponent<CameraTarget>().targetObject.GetComponent<Entity>();
         Host.RunFrame();
         player.AddMaxHealth(970);
         player.SetHealth(1000);

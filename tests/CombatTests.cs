@@ -9,13 +9,9 @@ public class CombatTests : GameTest
 {
     static void Stage()
     {
-        GameManager.Instance.GameStarted = true;
         Prefabs.RegisterBullet();
         Prefabs.RegisterDrops();
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget));
-        cam.tag = "MainCamera";
-        new GameObject("AudioManager", typeof(AudioManager));
-        new GameObject("GameStage");
+        Prefabs.PlayScene();
         var room = new GameObject("Room", typeof(BoxCollider2D));
         room.layer = LayerMask.NameToLayer("Rooms");
         room.GetComponent<BoxCollider2D>().size = new Vector2(40f, 20f);

@@ -1,21 +1,13 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Prefabs;
 
 // Enemies, their weapons and spawners, in a room as the game builds it: "ROOM_1" (Rooms layer, RoomBehaviour with its
 // RoomManager, x -10 to 10, y -1 to 11) with a floor (top y = 0, WallProperties of the room) and walls (inner faces x = ±8),
 // camera, stage, HUD; the player is the starter alien 6 (no weapon) spawned by the game at (x, 0.5).
 public class EnemyTests : GameTest
 {
-    static GameObject Box(string name, string layer, float x, float y, float w, float h)
-    {
-        var box = new GameObject(name, typeof(BoxCollider2D));
-        box.layer = LayerMask.NameToLayer(layer);
-        box.transform.position = new Vector3(x, y, 0f);
-        box.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return box;
-    }
-
     static RoomBehaviour Room;
 
     static GameObject Stage(float? playerX)
@@ -23,16 +15,8 @@ public class EnemyTests : GameTest
         Prefabs.Register();
         Prefabs.RegisterAlien();
         Prefabs.RegisterDrops();
-        GameManager.Instance.GameStarted = true;
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget));
-        cam.tag = "MainCamera";
-        new GameObject("AudioManager", typeof(AudioManager));
-        new GameObject("GameStage");
-        var canvas = new GameObject("CanvasUI");
+        GameObject canvas = PlayScene();
         new GameObject("Locators", typeof(RectTransform)).transform.SetParent(canvas.transform);
-        var powerList = new GameObject("Power List", typeof(PowerListHandler));
-        powerList.transform.SetParent(canvas.transform);
-        new GameObject("Text").transform.SetParent(powerList.transform);
         Host.RegisterAsset("Particles/teleport/teleport_anim", new GameObject("teleport_anim", typeof(SpriteRenderer)));
         Host.RegisterAsset("Atlases/Projectiles", new Atlas { Items = new Object[] { new Sprite("projectile_tank", new Vector2(0.5f, 0.3f)) } });
         Host.RegisterAsset("YellowExplosion", new GameObject("YellowExplosion", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
@@ -49,7 +33,7 @@ public class EnemyTests : GameTest
         GameManager.Instance.SetStarter(6);
         GameManager.Instance.ContinueAlien();
         Host.RunFrame();
-        return cam.GetComponent<CameraTarget>().targetObject;
+        return Camera.main.GetComponent<CameraTarget>().targetObject;
     }
 
     static GameObject Spawn(string path, float x, float y = 0.5f)

@@ -430,4 +430,42 @@ public class LevelTests : GameTest
             Assert.Equal(t == buff, alien.GetComponents<MonoBehaviour>().Any(c => c.GetType() == t));
         Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_MODS].progress);
     }
+
+    // Stage looks: a saw wears its tileset's bones and a civilian Civilian2's or Civilian3's; a ReplaceTileset tile takes its
+    // same-named sprite from Atlases/Stage<TileSet>Tiles; with the camera gone to (70, 40), LoopingBackgrounds jumps its tile
+    // 128 x 72 after it, QuadTextureParallax keeps its quad on the camera and scrolls its texture by 3 x and 6 y of the travel,
+    // and CameraParallax shifts by XFactor of the x travel (the lights' 0.01).
+    [Fact]
+    public void StageLooksFollowTheTilesetAndTheCamera()
+    {
+        GameManager.Instance.TileSet = 2;
+        RoomManager rooms = Build(1, GameMode.ENDLESS, 16);
+        Assert.NotEmpty(All(rooms, "Saw Trap"));
+        Assert.All(All(rooms, "Saw Trap"), t => Assert.Equal("Sprites/Stages/Stage2/Traps/saw", t.GetComponent<DragonBonesSprite>().DragonBonesPath));
+        Assert.All(All(rooms, "Light_"), t => Assert.Equal(0.01f, t.GetComponent<CameraParallax>().XFactor));
+        var civ = (GameObject)Object.Instantiate(AssetManager.Instance.Load("Civilian"));
+        Assert.Contains(civ.GetComponent<DragonBonesSprite>().DragonBonesPath, new[] { "Sprites/Humans/Civilian2/DragonBones", "Sprites/Humans/Civilian3/DragonBones" });
+
+        var floor = new Sprite("floor1", Vector2.one);
+        Host.RegisterAsset("Atlases/Stage2Tiles", new Atlas { Items = new Object[] { floor } });
+        var tile = new GameObject("Tile", typeof(SpriteRenderer));
+        tile.GetComponent<SpriteRenderer>().sprite = new Sprite("floor1", Vector2.one);
+        tile.AddComponent<ReplaceTileset>();
+        GameObject loop = new GameObject("Loop", typeof(LoopingBackgrounds));
+        GameObject quad = new GameObject("Quad", typeof(MeshRenderer), typeof(QuadTextureParallax));
+        GameObject shift = new GameObject("Shift");
+        shift.transform.position = new Vector3(3f, 0f, 0f);
+        shift.AddComponent<CameraParallax>().XFactor = 0.5f;
+        Host.RunFrame();
+        Assert.Same(floor, tile.GetComponent<SpriteRenderer>().sprite);
+
+        Camera.main.transform.position = new Vector3(70f, 40f, 0f);
+        Host.RunFrame();
+        Assert.Equal(new Vector3(128f, 72f, 0f), loop.transform.position);
+        Assert.Equal(new Vector3(70f, 40f, 0f), quad.transform.position);
+        Vector2 scroll = quad.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex");
+        Assert.True(scroll.x > 0f);
+        Assert.Equal(40f * 6f / (70f * 3f), scroll.y / scroll.x, 3);
+        Assert.Equal(3f + 35f, shift.transform.localPosition.x, 3);
+    }
 }

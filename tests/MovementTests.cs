@@ -1,18 +1,10 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Prefabs;
 
 public class MovementTests : GameTest
 {
-    static GameObject Box(string name, string layer, float x, float y, float w, float h)
-    {
-        var box = new GameObject(name, typeof(BoxCollider2D));
-        box.layer = LayerMask.NameToLayer(layer);
-        box.transform.position = new Vector3(x, y, 0f);
-        box.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return box;
-    }
-
     // The run's scene: camera, stage, HUD power list, audio and a room (Rooms layer, y -1 to 21) with a floor (top y = 0) and walls
     // (inner faces x = ±8) on the Obstacles layer; the starter alien spawned by the game at the checkpoint (0, 2).
     // Aliens 6-11 carry no weapon script (their CharData lists no components): movement is tested on them.
@@ -20,14 +12,7 @@ public class MovementTests : GameTest
     {
         Prefabs.Register();
         Prefabs.RegisterAlien();
-        GameManager.Instance.GameStarted = true;
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget));
-        cam.tag = "MainCamera";
-        new GameObject("AudioManager", typeof(AudioManager));
-        new GameObject("GameStage");
-        var powerList = new GameObject("Power List", typeof(PowerListHandler));
-        powerList.transform.SetParent(new GameObject("CanvasUI").transform);
-        new GameObject("Text").transform.SetParent(powerList.transform);
+        PlayScene();
         Box("Room", "Rooms", 0f, 10f, 20f, 22f);
         Box("Floor", "Obstacles", 0f, -0.5f, 20f, 1f);
         Box("WallLeft", "Obstacles", -8.5f, 5f, 1f, 12f);
@@ -35,7 +20,7 @@ public class MovementTests : GameTest
         GameManager.Instance.LastCheckpoint = new Vector3(0f, 2f, 0f);
         GameManager.Instance.SetStarter(6);
         GameManager.Instance.ContinueAlien();
-        return cam.GetComponent<CameraTarget>().targetObject;
+        return Camera.main.GetComponent<CameraTarget>().targetObject;
     }
 
     // CanvasGamepad/Controls: VirtualPadHandler with the Left and Right buttons (EventTriggers).

@@ -333,4 +333,27 @@ public static class Prefabs
         popup.AddComponent<AppAds>();
         popup.AddComponent<PopupContinueHandler>();
     }
+
+    // A box collider on a layer: a room, a floor, a wall.
+    public static GameObject Box(string name, string layer, float x, float y, float w, float h)
+    {
+        var box = new GameObject(name, typeof(BoxCollider2D));
+        box.layer = LayerMask.NameToLayer(layer);
+        box.transform.position = new Vector3(x, y, 0f);
+        box.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
+        return box;
+    }
+
+    // The gameplay scene's standing objects: Main Camera (CameraTarget), AudioManager, GameStage, CanvasUI with its Power List.
+    public static GameObject PlayScene()
+    {
+        GameManager.Instance.GameStarted = true;
+        new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget)).tag = "MainCamera";
+        new GameObject("AudioManager", typeof(AudioManager));
+        new GameObject("GameStage");
+        var canvas = new GameObject("CanvasUI");
+        GameObject powerList = Node(canvas, "Power List", typeof(PowerListHandler));
+        Node(powerList, "Text");
+        return canvas;
+    }
 }

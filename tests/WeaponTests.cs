@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Prefabs;
 
 // The twelve aliens' weapons, each on the alien body GameManager.CreateAlien builds (aliens 6-11 list no weapon in their
 // CharData: it is added as their Shoot script), on a stage as the game scene holds it: camera, AudioManager, GameStage,
@@ -9,26 +10,13 @@ public class WeaponTests : GameTest
 {
     static void Stage()
     {
-        GameManager.Instance.GameStarted = true;
+        PlayScene();
         Prefabs.RegisterAlien();
         Prefabs.RegisterBullet();
         Prefabs.RegisterDrops();
         Prefabs.RegisterWeaponArt();
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget));
-        cam.tag = "MainCamera";
-        new GameObject("AudioManager", typeof(AudioManager));
-        new GameObject("GameStage");
         Box("Room", "Rooms", 0f, 5f, 40f, 20f);
         Box("Floor", "Obstacles", 0f, -0.5f, 40f, 1f);
-    }
-
-    static GameObject Box(string name, string layer, float x, float y, float w, float h)
-    {
-        var box = new GameObject(name, typeof(BoxCollider2D));
-        box.layer = LayerMask.NameToLayer(layer);
-        box.transform.position = new Vector3(x, y, 0f);
-        box.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return box;
     }
 
     static ShootBase Alien(int index, System.Type type)
