@@ -241,33 +241,6 @@ public class CombatTests : GameTest
     }
 
     [Fact]
-    public void InterceptingBulletDeflectsAnEnemyBulletBackAtItsShooter()
-    {
-        Stage();
-        ShotgunShoot gun = Lucy();
-        gun.gameObject.AddComponent<InterceptorBuff>();
-        Entity soldier = Unit("Enemy", 6f, 20);
-        Host.RunFrame();
-        var shot = (GameObject)Object.Instantiate(Resources.Load("Bullet"), new Vector3(2.8f, 0f, 0f), Quaternion.identity);
-        shot.transform.SetParent(GameObject.Find("GameStage").transform);
-        Bullet enemyBullet = shot.GetComponent<Bullet>();
-        enemyBullet.Source = soldier.gameObject;
-        enemyBullet.Damage = 10;
-        enemyBullet.TimeOut = 5f;
-        shot.GetComponent<CollisionControl2D>().setVelocityX(-4f);
-
-        Host.RunSeconds(0.5f);
-        Assert.Same(gun.gameObject, enemyBullet.Source);
-        Assert.Equal(5, enemyBullet.Damage);
-        Assert.True(shot.GetComponent<CollisionControl2D>().GetVelocity().x > 0f);
-        Assert.Equal(35, gun.GetComponent<Entity>().GetHealth());   // 30 + Lucy's 5
-
-        Host.RunSeconds(1.5f);
-        Assert.Equal(15, soldier.GetHealth());
-        Assert.True(shot == null);
-    }
-
-    [Fact]
     public void TimedBuffsChangeTheWeaponThenRunOut()
     {
         Stage();

@@ -31,61 +31,41 @@ public class BuffList : MonoBehaviour
 
     public float TotalFireRate()
     {
-        float total = 0;
-        foreach (BuffBase buff in _list)
-        {
-            total += buff.FireRate();
-        }
-        return total;
+        return total(buff => buff.FireRate());
     }
 
     public float TotalCooldown()
     {
-        float total = 0;
-        foreach (BuffBase buff in _list)
-        {
-            total += buff.Cooldown();
-        }
-        return total;
+        return total(buff => buff.Cooldown());
     }
 
     public float TotalBulletSpeed()
     {
-        float total = 0;
-        foreach (BuffBase buff in _list)
-        {
-            total += buff.BulletSpeed();
-        }
-        return total;
+        return total(buff => buff.BulletSpeed());
     }
 
     public float TotalDamage()
     {
-        float total = 0;
-        foreach (BuffBase buff in _list)
-        {
-            total += buff.Damage();
-        }
-        return total;
+        return total(buff => buff.Damage());
     }
 
     public float TotalHealth()
     {
-        float total = 0;
-        foreach (BuffBase buff in _list)
-        {
-            total += buff.Health();
-        }
-        return total;
+        return total(buff => buff.Health());
     }
 
     public float TotalShield()
     {
-        float total = 0;
+        return total(buff => buff.Shield());
+    }
+
+    private float total(System.Func<BuffBase, float> part)
+    {
+        float sum = 0;
         foreach (BuffBase buff in _list)
         {
-            total += buff.Shield();
+            sum += part(buff);
         }
-        return total;
+        return sum;
     }
 }

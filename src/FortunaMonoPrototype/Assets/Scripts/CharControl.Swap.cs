@@ -12,64 +12,22 @@ public partial class CharControl
 			return;
 		}
 		
-		GameObject newParent;
-		List<GameObject> newCloneList = new List<GameObject>();
+		//The old leader joins the chain last (up) or first (down), then the lead passes on as when a leader dies
 		if(up)
 		{
-			newParent = CloneList[0];
-			for(int i = 1; i < CloneList.Count; i++)
-			{
-				newCloneList.Add(CloneList[i]);
-			}
-			newCloneList.Add(gameObject);
+			CloneList.Add(gameObject);
 		}
 		else
 		{
-			newParent = CloneList[CloneList.Count-1];
-			newCloneList.Add(gameObject);
-			for(int i = 0; i < CloneList.Count-1; i++)
-			{
-				newCloneList.Add(CloneList[i]);
-			}
+			CloneList.Insert(0, gameObject);
 		}
-		
-		newParent.GetComponent<CharControl>().DidSwap();
-		newParent.GetComponent<CollisionControl2D>().setVelocityX(0f);
-		foreach(GameObject clone in newCloneList)
-		{
-			clone.GetComponent<CharControl>().DidSwap();
-			clone.GetComponent<CollisionControl2D>().setVelocityX(0f);
-		}
-		
-		//The old leader becomes a clone
+		CloneNumber = up ? CloneList.Count - 1 : 1;
 		ReleaseInput();
 		_touchTime = -1;
+		cloneInherit(up);
+		
 		CloneList = new List<GameObject>();
-		CloneNumber = newCloneList.IndexOf(gameObject) + 1;
-		
-		newParent.GetComponent<CharControl>().CloneParent = null;
-		newParent.GetComponent<CharControl>().CloneList = newCloneList;
-		newParent.GetComponent<CharControl>().CloneNumber = -1;
-		newParent.GetComponent<CharControl>().cloneInit();
-		newParent.GetComponent<CharControl>().ReceivePlayerInput = true;
-		newParent.GetComponent<CharControl>().ReceiveButtonInput = ReceiveButtonInput;
-		
 		ReceivePlayerInput = false;
 		ReceiveButtonInput = false;
-		
-		GameObject cameraObj = GameObject.FindWithTag("MainCamera");
-		CameraTarget camTarget = cameraObj.GetComponent<CameraTarget>();
-		if(camTarget != null)
-		{
-			camTarget.targetObject = newParent;
-		}
-		
-		//Toggle Style
-		Sequence swapSequence = new Sequence();
-		swapSequence.PushBack(LeanTween.scale(newParent.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.2f, 1.2f, 1.0f), 0.2f));
-		swapSequence.PushBack(LeanTween.scale(newParent.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
-		swapSequence.Run();
-		
-		GameObject.Find("CanvasUI").transform.Find("Power List").GetComponent<PowerListHandler>().AddSource(newParent);
 	}
 }
