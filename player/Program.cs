@@ -11,7 +11,7 @@ static class Program
         Host.Reset();
         Host.RegisterAsset("UI/GAv4", new GameObject("GAv4", typeof(GoogleAnalyticsV4)));
         Host.SetActiveScene("Splash");
-        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+        new GameObject("Main Camera", typeof(Camera), typeof(CameraTarget), typeof(UISceneHandler)).tag = "MainCamera";
         var splash = new GameObject("SplashScreen", typeof(RectTransform));
         foreach (string child in new[] { "Background", "Version", "Gaming" })
             new GameObject(child, typeof(RectTransform), child == "Version" ? typeof(Text) : typeof(Image)).transform.SetParent(splash.transform, false);
