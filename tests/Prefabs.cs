@@ -230,7 +230,7 @@ public static class Prefabs
         }
     }
 
-    // What RoomManager.Generate instantiates (RoomBehaviour's Make* steps), over the stage's tile atlas Atlases/Stage1Tiles:
+    // What RoomManager.Generate instantiates (RoomBehaviour's Make* steps), over the stages' tile atlases Atlases/Stage<N>Tiles:
     // RoomBackground, RoomWall / RoomDoor / Crate (boxes on Obstacles / Cover with WallProperties), RoomShadow, Destructible,
     // LightFlare, Civilian, the traps (Traps/Spike, Blade, LaserVariable with its Beam, each hurting by ObstacleDamage), the
     // pregenerated rooms (PregenRooms/Traps/Platform1-7 and the five PregenRooms/<Boss>BossEndless, each holding a child named
@@ -249,7 +249,8 @@ public static class Prefabs
         string[] art = new[] { "corner", "left", "right", "light_0001", "light_0002", "light_flare", "Spike" }
             .Concat(Enumerable.Range(1, 5).Select(i => "floor" + i)).Concat(Enumerable.Range(1, 3).Select(i => "crate" + i))
             .Concat(Enumerable.Range(1, 4).SelectMany(d => Enumerable.Range(0, 4).Select(k => "dest_00" + d + k))).ToArray();
-        Host.RegisterAsset("Atlases/Stage1Tiles", new Atlas { Items = art.Select(n => new Sprite(n, Vector2.one)).ToArray() });
+        for (int stage = 1; stage <= 5; stage++)
+            Host.RegisterAsset("Atlases/Stage" + stage + "Tiles", new Atlas { Items = art.Select(n => new Sprite(n, Vector2.one)).ToArray() });
         Host.RegisterAsset("RoomBackground", new GameObject("RoomBackground", typeof(SpriteRenderer)));
         Host.RegisterAsset("RoomWall", Box("RoomWall", "Obstacles", typeof(WallProperties)));
         Host.RegisterAsset("RoomDoor", Box("RoomDoor", "Obstacles", typeof(WallProperties)));
