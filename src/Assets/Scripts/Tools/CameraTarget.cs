@@ -4,12 +4,12 @@ public class CameraTarget : MonoBehaviour {
 
     public GameObject targetObject;
     public Vector3 TargetOffset;
-    public float FollowSpeed = 8f;
 
     //Red overlay of FlashRed, fading out (alpha 0 when none)
     public Color FlashColor { get; private set; }
 
     private const float FLASH_TIME = 0.3f;
+    private const float FOLLOW_SPEED = 8f;
 
     private Camera _camera;
     private Vector3 _shake;
@@ -44,7 +44,7 @@ public class CameraTarget : MonoBehaviour {
         {
             Vector3 goal = follow.transform.position + TargetOffset;
             goal.z = position.z;
-            position += (goal - position) * Mathf.Min(1f, FollowSpeed * Time.deltaTime);
+            position += (goal - position) * Mathf.Min(1f, FOLLOW_SPEED * Time.deltaTime);
         }
 
         if (_zoomTime < _zoomDuration)
