@@ -70,6 +70,27 @@ public class EnemyTests : GameTest
         Assert.True(soldier.transform.position.x < 7.5f);
     }
 
+    // A hit (a sniper's, from out of its sight) on a soldier or scout that has seen nobody yet lands on its shield or health;
+    // with no target to turn to, it turns nowhere.
+    [Theory]
+    [InlineData("Enemies/Soldier", typeof(EnemyAIWalk), typeof(SoldierShoot), 0, 17)]
+    [InlineData("Enemies/Soldier", typeof(EnemyAIWalk), typeof(SoldierShoot), 5, 20)]
+    [InlineData("Enemies/Scout", typeof(EnemyAIScoutRun), typeof(EnemyScoutSpawn), 0, 17)]
+    [InlineData("Enemies/Scout", typeof(EnemyAIScoutRun), typeof(EnemyScoutSpawn), 5, 20)]
+    public void HitOnAnEnemyThatHasSeenNobodyLands(string path, System.Type ai, System.Type weapon, int shield, int health)
+    {
+        Stage(null);
+        Prefabs.RegisterEnemy(path, 20, ai, weapon);
+        ((GameObject)Resources.Load(path)).GetComponent<Entity>().shield = shield;
+        GameObject enemy = Spawn(path, 5f);
+        Host.RunSeconds(0.2f);
+        float walk = Velocity(enemy).x;
+        enemy.GetComponent<Entity>().TakeDamage(3, null, null);
+        Host.RunFrame();
+        Assert.Equal(health, Health(enemy));
+        Assert.Equal(walk, Velocity(enemy).x, 2);
+    }
+
     // In sector 1 a soldier's damage is at most the level + 1 (level 1: 2); in the Tutorial it deals 1.
     [Theory]
     [InlineData("Game", 2)]

@@ -119,21 +119,25 @@ public class WeaponTests : GameTest
         Assert.Equal(100 - damage, second.GetHealth());
     }
 
-    // Tron's bolt goes through the unit it hits (4 HP) and bounces off the wall behind it, hitting the unit only once.
+    // Tron's bolt goes through the unit it hits (4 HP) and bounces off the wall behind it: the bounce costs it one HP, frees
+    // the units it hit and, with its third upgrade, adds 6 damage, so it hits the unit again on its way back (4 + 10).
     [Fact]
     public void TronBoltPiercesAndBouncesOffWalls()
     {
         Stage();
-        Box("Wall", "Obstacles", 5.5f, 2f, 1f, 4f);
-        Entity soldier = Enemy(2f, 100);
+        SaveManager.Instance.AddUpgradeForUnit(11, 2);
+        Box("Wall", "Obstacles", 3f, 2f, 1f, 4f);
+        Entity soldier = Enemy(2f, 100, 2f);
         Alien<TronShoot>(11);
         Host.RunFrame();
         Assert.Equal(4, FirstHit(soldier));
         Bullet bolt = GameObject.Find("GameStage").GetComponentInChildren<Bullet>();
         Assert.Equal(3, bolt.HP);
-        Host.RunSeconds(0.5f);
+        Host.RunSeconds(0.2f);
         Assert.True(bolt.GetComponent<CollisionControl2D>().GetVelocity().x < 0f);
-        Assert.Equal(96, soldier.GetHealth());
+        Assert.Equal(10, bolt.Damage);
+        Assert.Equal(1, bolt.HP);
+        Assert.Equal(86, soldier.GetHealth());
     }
 
     // With the Interceptor the alien aims at an enemy bullet: Lucy's blast deflects it back at half damage; the Ghost's shot
@@ -211,7 +215,8 @@ public class WeaponTests : GameTest
         Assert.Equal(rounds, Bullets());
     }
 
-    // With its third upgrade Lucy charges on a double jump and slams on landing: every enemy within 3 takes her damage.
+    // With its third upgrade Lucy charges on a double jump and slams on landing: every enemy within 3 takes her damage, a riot
+    // soldier's too: its shield blocks the bullets from its front, and a slam has no bullet.
     [Theory]
     [InlineData(true, 15)]
     [InlineData(false, 0)]
@@ -220,6 +225,9 @@ public class WeaponTests : GameTest
         Stage();
         if (upgrade) SaveManager.Instance.AddUpgradeForUnit(3, 2);
         Entity soldier = Enemy(-2f, 100);   // behind her: out of her arc
+        soldier.GetComponent<SpriteRenderer>().flipX = true;   // facing away, its shield too
+        soldier.gameObject.AddComponent<SoldierShoot>();
+        soldier.gameObject.AddComponent<RiotShield>();
         ShotgunShoot lucy = Alien<ShotgunShoot>(3);
         Host.RunFrame();
         lucy.SendMessage("OnDoubleJump");

@@ -57,6 +57,15 @@ public class Bullet : MonoBehaviour
         _targetMask = Source != null ? Source.getTargetMask() : 0;
     }
 
+    // CollisionControl2D's wall bounce: the weapon decides what it does to the bullet
+    void CCBounceCheck()
+    {
+        if (_sourceShoot != null)
+        {
+            _sourceShoot.OnBulletBounce(this);
+        }
+    }
+
     public void CancelHoming()
     {
         Homing = 0;

@@ -33,7 +33,7 @@ public class RiotShield : MonoBehaviour, IDamageModifier {
 
 	public int ModifyDamage(int damage, Bullet bullet)
 	{
-		if(_shieldUp)
+		if(_shieldUp && bullet != null)
 		{		
 			bool flip = gameObject.GetComponentInChildren<SpriteRenderer>().flipX;
 			

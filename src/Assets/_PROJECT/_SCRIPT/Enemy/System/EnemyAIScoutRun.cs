@@ -232,6 +232,7 @@ public class EnemyAIScoutRun : EnemyAIBase
     {
         playAnimation("Hit");
         _didActivate = true;
+        if (_lastTarget == null) return;
 
         float currentMx = Mathf.Sign(_walkSpeed);
         float targetMx = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
@@ -245,6 +246,7 @@ public class EnemyAIScoutRun : EnemyAIBase
     protected void EntityOnShieldDamage()
     {
         _didActivate = true;
+        if (_lastTarget == null) return;
 
         float currentMx = Mathf.Sign(_walkSpeed);
         float targetMx = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));

@@ -130,6 +130,7 @@ public class EnemyAIWalk : EnemyAIBase
 	protected void EntityOnHealthDamage()
     {
         playAnimation("Hit");
+        if (_lastTarget == null) return;
 
         float currentMx = Mathf.Sign(_walkSpeed);
         float targetMx = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
@@ -142,6 +143,7 @@ public class EnemyAIWalk : EnemyAIBase
 
     protected void EntityOnShieldDamage()
     {
+        if (_lastTarget == null) return;
         float currentMx = Mathf.Sign(_walkSpeed);
         float targetMx = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
 
