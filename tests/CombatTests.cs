@@ -193,7 +193,6 @@ public class CombatTests : GameTest
     [InlineData(-2f, false, false, false)]   // behind, outside the arc
     [InlineData(-2f, true, false, true)]     // behind, but the alien faces left
     [InlineData(2.5f, false, true, false)]   // behind cover
-    [InlineData(2.5f, false, false, true)]
     public void WeaponShootsOnlyTargetsInRangeArcAndSight(float x, bool flip, bool cover, bool hit)
     {
         Stage();

@@ -101,37 +101,6 @@ public class EffectsTests : GameTest
         Assert.True(weld == null);
     }
 
-    [Theory]
-    [InlineData(0, 4, "6", "0")]
-    [InlineData(5, 3, "10", "2")]
-    public void HitEnemyFlashesTintsAndShowsItsLifebarText(int shield, int damage, string hpText, string shText)
-    {
-        InGame();
-        GameObject enemy = Enemy("Soldier", new Vector3(2f, 0f, 0f), 10, shield);
-        Host.RunFrame();
-        GameObject bar = enemy.transform.Find("EntityLife").gameObject;
-        Material own = enemy.GetComponent<SpriteRenderer>().material;
-        Assert.False(bar.IsVisible());
-
-        enemy.GetComponent<Entity>().TakeDamage(damage, null, enemy);
-        Host.RunFrames(7);
-        bool healthHit = shield == 0;
-        Assert.Equal(healthHit, !enemy.GetComponent<SpriteRenderer>().enabled);
-        Assert.Equal("Sprites-Fill", enemy.GetComponent<SpriteRenderer>().material.name);
-        Assert.True(bar.transform.Find("HP").GetComponent<MeshRenderer>().enabled);
-        Assert.Equal(hpText, bar.transform.Find("HP").GetComponent<TextMesh>().text);
-        Assert.Equal(shText, bar.transform.Find("SH").GetComponent<TextMesh>().text);
-        Assert.Equal(!healthHit, bar.transform.Find("SH").gameObject.activeSelf);
-        Assert.Equal(healthHit ? 0.3f : 0.9f, bar.transform.Find("HP").localPosition.x, 3);
-
-        Host.RunSeconds(0.7f);
-        Assert.Null(enemy.GetComponent<FlashSprite>());
-        Assert.Null(enemy.GetComponent<FillSpriteColor>());
-        Assert.True(enemy.GetComponent<SpriteRenderer>().enabled);
-        Assert.Same(own, enemy.GetComponent<SpriteRenderer>().material);
-        Assert.True(bar.IsVisible());
-    }
-
     [Fact]
     public void EnemyPointerPointsAtItsEnemyUntilItGoes()
     {

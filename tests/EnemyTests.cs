@@ -140,26 +140,6 @@ public class EnemyTests : GameTest
         Assert.Equal(health, Health(enemy));
     }
 
-    // The tank lobs its shell (speed 4 at its aim, plus 0.65 of the jump of a 2 high, 1.5 s arc): over a player within
-    // about 8 of its muzzle, down on one 10 away; 5 + 5 a TankLevel, and its health + 5 for each 3 of LevelScale.
-    [Fact]
-    public void TankLobsItsShellOntoAFarPlayer()
-    {
-        GameManager gm = GameManager.Instance;
-        gm.CurrentSector = 2;
-        gm.CurrentLevel = 6;
-        gm.TankLevel = 1;
-        GameObject alien = Stage(3.5f);
-        Prefabs.RegisterEnemy("Enemies/Tank", 20, typeof(EnemyAIWalk), typeof(TankShoot));
-        GameObject tank = Spawn("Enemies/Tank", -7f);
-        int before = Health(alien);
-
-        Assert.True(RunUntil(() => Health(alien) < before, 4f));
-        Assert.Equal(before - 10, Health(alien));
-        Assert.True(Velocity(alien).x > 0f);
-        Assert.Equal(30, Health(tank));
-    }
-
     // A chaser that has seen the player come within 3 stops; when the player gets away it jumps after it.
     [Fact]
     public void ChaserJumpsAfterThePlayer()

@@ -135,18 +135,8 @@ public class LevelTests : GameTest
         Prefabs.Node(list, "Text");
         if (popups)
         {
-            Object.DestroyImmediate(list.transform.parent.gameObject);
-            Prefabs.RegisterRandomMissionUI();
-            var ui = (GameObject)Object.Instantiate(AssetManager.Instance.Load("UI/InGame/RandomMissionUI"));
+            Prefabs.PowerUpScreen();
             list = GameObject.Find("CanvasUI").transform.Find("Power List").gameObject;
-            GameObject.Find("CanvasUI").AddComponent<PowerUpScreenHandler>();
-            for (int i = 1; i <= 3; i++)
-            {
-                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(EventTrigger));
-                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
-                Prefabs.Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
-            }
-            Host.RegisterAsset("RescueParticle", new GameObject("RescueParticle", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
         }
         var icon = new GameObject("PowerIcon", typeof(RectTransform));
         Prefabs.Node(icon, "Icon", typeof(Image));
@@ -346,13 +336,6 @@ public class LevelTests : GameTest
         Assert.False(popup.gameObject.activeInHierarchy);
     }
 
-    // The Selection (1-3) of the power-up screen whose text starts with one of the keys' texts, or 0.
-    static int Choice(Transform popup, params string[] keys)
-    {
-        return 1 + System.Array.FindIndex(Enumerable.Range(1, 3).Select(i => popup.Find("Selection" + i).Find("Text").GetComponent<Text>().text).ToArray(),
-            t => keys.Any(k => t.StartsWith(LocalizableText.getLocalTextAt(k))));
-    }
-
     // A jump (space) beside the armed exit ends the stage: time slows to half and the stage counts. At endless level 3
     // ((3 + 1) % 4 == 0) the power-up screen opens at the exit 0.66 s later, and the level ends once a power is chosen.
     [Fact]
@@ -392,7 +375,7 @@ public class LevelTests : GameTest
         Host.RunSeconds(0.5f);
 
         Transform popup = GameObject.Find("CanvasTransition").transform.Find("Popup").Find("PowerUpPopup");
-        int pick = Choice(popup, "power_rescue");
+        int pick = Prefabs.Choice(popup, "power_rescue");
         Assert.True(pick > 0);
         string text = popup.Find("Selection" + pick).Find("Text").GetComponent<Text>().text;
         popup.Find("Selection" + pick).GetComponent<EventTrigger>().Fire(EventTriggerType.PointerClick);

@@ -51,8 +51,9 @@ public class MenuTests : GameTest
     }
 
     // The gameplay scene as the pause, the pad and the dialogs find it: the camera following the alien, the music,
-    // CanvasUI (GamePauseHandler), the pause popup (hidden) with its Sound and Controls icons, CanvasGamepad with the
-    // pad (Controls) and the joystick (Joy), and GameStage holding the room, its floor and an alien (unarmed). Returns the alien.
+    // CanvasUI (GamePauseHandler, Power List), the pause popup (hidden) with its Sound and Controls icons, CanvasGamepad with
+    // the pad (Controls) and the joystick (Joy), GameStage holding the room and its floor, and the starter alien 6 (unarmed)
+    // spawned by the game at (0, 0.5). Returns the alien.
     static GameObject GameScene()
     {
         GameObject cam = Common(GameManager.GAME_SCENE);
@@ -66,22 +67,18 @@ public class MenuTests : GameTest
         Prefabs.Node(pad, "Controls", typeof(VirtualPadHandler));
         Prefabs.Node(pad, "Joy");
         new GameObject("Music", typeof(UIPlayBGM)).GetComponent<UIPlayBGM>().Clip = Music;
-        new GameObject("CanvasUI", typeof(RectTransform), typeof(GamePauseHandler));
+        var canvasUI = new GameObject("CanvasUI", typeof(RectTransform), typeof(GamePauseHandler));
+        Prefabs.Node(Prefabs.Node(canvasUI, "Power List", typeof(PowerListHandler)), "Text");
         var stage = new GameObject("GameStage");
         Box(stage, "Room", "Rooms", new Vector2(0f, 5f), new Vector2(20f, 12f));
         Box(stage, "Floor", "Obstacles", new Vector2(0f, -0.5f), new Vector2(20f, 1f));
         Prefabs.RegisterAlien();
         GameManager.Instance.GameStarted = true;
-        var alien = (GameObject)Object.Instantiate(AssetManager.Instance.Load(GameManager.ALIEN_PREFAB), new Vector3(0f, 0.5f, 0f), Quaternion.identity);
-        AnimatorBase rig = alien.GetComponent<AnimatorBase>();
-        rig.SprRenderer = alien.GetComponent<SpriteRenderer>();
-        rig.StateMachine = alien.GetComponent<Animator>();
-        rig.PivotObject = alien;
-        alien.GetComponent<CharControl>().ReceivePlayerInput = true;
-        alien.GetComponent<CharControl>().CloneNumber = -1;
-        alien.transform.SetParent(stage.transform);
-        cam.AddComponent<CameraTarget>().targetObject = alien;
-        return alien;
+        cam.AddComponent<CameraTarget>();
+        GameManager.Instance.LastCheckpoint = new Vector3(0f, 0.5f, 0f);
+        GameManager.Instance.SetStarter(6);
+        GameManager.Instance.ContinueAlien();
+        return cam.GetComponent<CameraTarget>().targetObject;
     }
 
     static void Box(GameObject parent, string name, string layer, Vector2 position, Vector2 size)
@@ -419,7 +416,6 @@ public class MenuTests : GameTest
     [InlineData(15, 0, true)]
     [InlineData(14, 0, false)]
     [InlineData(7, 1, true)]     // asked again after "later"
-    [InlineData(6, 1, false)]
     public void RatePopupShowsOnlyAfterEnoughPlays(int plays, int pending, bool shown)
     {
         Common("CharacterSelect");

@@ -8,11 +8,20 @@ public class MovementTests : GameTest
     // The run's scene: camera, stage, HUD power list, audio and a room (Rooms layer, y -1 to 21) with a floor (top y = 0) and walls
     // (inner faces x = ±8) on the Obstacles layer; the starter alien spawned by the game at the checkpoint (0, 2).
     // Aliens 6-11 carry no weapon script (their CharData lists no components): movement is tested on them.
-    static GameObject Room()
+    // With rescues: the in-game UI with its power-up screen, the weapons' art, and aliens 1 and 2 unlocked (0 is from the start).
+    static GameObject Room(bool rescues = false)
     {
         Prefabs.Register();
         Prefabs.RegisterAlien();
         PlayScene();
+        if (rescues)
+        {
+            Prefabs.PowerUpScreen();
+            Prefabs.RegisterBullet();
+            Prefabs.RegisterWeaponArt();
+            SaveManager.Instance.SetUnitUnlocked(1, true);
+            SaveManager.Instance.SetUnitUnlocked(2, true);
+        }
         Box("Room", "Rooms", 0f, 10f, 20f, 22f);
         Box("Floor", "Obstacles", 0f, -0.5f, 20f, 1f);
         Box("WallLeft", "Obstacles", -8.5f, 5f, 1f, 12f);
@@ -23,14 +32,12 @@ public class MovementTests : GameTest
         return Camera.main.GetComponent<CameraTarget>().targetObject;
     }
 
-    // CanvasGamepad/Controls: VirtualPadHandler with the Left and Right buttons (EventTriggers).
+    // CanvasGamepad/Controls (the in-game UI's, if there): VirtualPadHandler with the Left and Right buttons (EventTriggers).
     static VirtualPadHandler Pad()
     {
-        var controls = new GameObject("Controls");
-        controls.transform.SetParent(new GameObject("CanvasGamepad").transform);
-        foreach (string side in new[] { "Left", "Right" })
-            new GameObject(side, typeof(EventTrigger)).transform.SetParent(controls.transform);
-        return controls.AddComponent<VirtualPadHandler>();
+        GameObject controls = Node(GameObject.Find("CanvasGamepad") ?? new GameObject("CanvasGamepad"), "Controls");
+        foreach (string side in new[] { "Left", "Right" }) Node(controls, side, typeof(EventTrigger));
+        return controls.GetComponent<VirtualPadHandler>() ?? controls.AddComponent<VirtualPadHandler>();
     }
 
     static CollisionControl2D Body(GameObject alien) { return alien.GetComponent<CollisionControl2D>(); }
@@ -51,20 +58,19 @@ public class MovementTests : GameTest
         return body;
     }
 
-    // A rescued alien joins the chain as PowerUpScreenHandler adds it.
-    static GameObject Rescue(GameObject leader, int index)
+    // A rescue chosen on the power-up screen, opened for the leader until it offers one.
+    static GameObject Rescue(GameObject leader)
     {
-        GameObject alien = GameManager.Instance.CreateAlien(index);
-        GOMacros.SetVisible(alien, true);
-        alien.SetActive(true);
-        alien.transform.SetParent(GameObject.Find("GameStage").transform);
-        alien.transform.position = leader.transform.position;
-        alien.GetComponent<CharControl>().ReceivePlayerInput = false;
-        alien.GetComponent<CharControl>().ReceiveButtonInput = false;
-        alien.GetComponent<CharControl>().CloneNumber = 0;
-        leader.GetComponent<CharControl>().CloneAdd(alien);
-        alien.GetComponent<Entity>().ResetEntity();
-        return alien;
+        Transform popup = GameObject.Find("CanvasTransition").transform.Find("Popup").Find("PowerUpPopup");
+        int pick = 0;
+        while (pick == 0)
+        {
+            GameObject.Find("CanvasUI").GetComponent<PowerUpScreenHandler>().ShowPopUp(leader);
+            pick = Choice(popup, "power_rescue");
+        }
+        popup.Find("Selection" + pick).GetComponent<EventTrigger>().Fire(EventTriggerType.PointerClick);
+        Host.RunSeconds(0.5f);
+        return leader.GetComponent<CharControl>().CloneList[^1];
     }
 
     [Theory]
@@ -296,10 +302,10 @@ public class MovementTests : GameTest
     [Fact]
     public void RescuedAliensFollowTheLeaderAndRepeatItsJumps()
     {
-        GameObject leader = Room();
+        GameObject leader = Room(rescues: true);
         Pad();
         Host.RunSeconds(1f);
-        GameObject first = Rescue(leader, 7), second = Rescue(leader, 8);
+        GameObject first = Rescue(leader), second = Rescue(leader);
         Assert.Equal(new[] { 1, 2 }, new[] { first.GetComponent<CharControl>().CloneNumber, second.GetComponent<CharControl>().CloneNumber });
         Assert.Equal(leader, second.GetComponent<CharControl>().CloneParent);
         Assert.Equal(-2, second.GetComponent<SpriteRenderer>().sortingOrder);
@@ -327,10 +333,12 @@ public class MovementTests : GameTest
     [InlineData("key s", 1)]
     public void SwitchingHandsTheLeadAlongTheChain(string input, int newLeader)
     {
-        GameObject leader = Room();
-        VirtualPadHandler pad = input.StartsWith("pad") || input.StartsWith("key") ? Pad() : null;
+        bool buttons = input.StartsWith("pad") || input.StartsWith("key");
+        SaveManager.Instance.SetGamepad(buttons ? 1 : 0);   // else the joystick: touch and mouse drive the leader
+        GameObject leader = Room(rescues: true);
+        VirtualPadHandler pad = buttons ? Pad() : null;
         Host.RunSeconds(1f);
-        GameObject[] rescued = { Rescue(leader, 7), Rescue(leader, 8) };
+        GameObject[] rescued = { Rescue(leader), Rescue(leader) };
         Host.RunSeconds(0.5f);
 
         if (input == "mouse button 2") { Host.SetMouseButton(2, true); Host.RunFrame(); Host.SetMouseButton(2, false); }
@@ -367,9 +375,9 @@ public class MovementTests : GameTest
     [Fact]
     public void WhenTheLeaderDiesTheNextAlienTakesOver()
     {
-        GameObject leader = Room();
+        GameObject leader = Room(rescues: true);
         Host.RunSeconds(1f);
-        GameObject first = Rescue(leader, 7), second = Rescue(leader, 8);
+        GameObject first = Rescue(leader), second = Rescue(leader);
         Host.RunSeconds(0.5f);
 
         leader.GetComponent<Entity>().TakeDamage(10000, null, new GameObject("Soldier(Clone)"));

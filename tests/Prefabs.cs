@@ -322,6 +322,30 @@ public static class Prefabs
         doors.FadeLoad = Node(transition, "LoadingFade", typeof(UnityEngine.UI.Image));
     }
 
+    // The in-game UI (UI/InGame/RandomMissionUI) in place of the scene's plain CanvasUI, with the power-up screen:
+    // PowerUpScreenHandler on CanvasUI, PowerUpPopup/Selection1-3 (EventTrigger) with {Image, Text}, and RescueParticle.
+    public static void PowerUpScreen()
+    {
+        Object.DestroyImmediate(GameObject.Find("CanvasUI"));
+        RegisterRandomMissionUI();
+        var ui = (GameObject)Object.Instantiate(AssetManager.Instance.Load("UI/InGame/RandomMissionUI"));
+        GameObject.Find("CanvasUI").AddComponent<PowerUpScreenHandler>();
+        for (int i = 1; i <= 3; i++)
+        {
+            Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(UnityEngine.EventSystems.EventTrigger));
+            Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(UnityEngine.UI.Image));
+            Node(ui, "CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(UnityEngine.UI.Text));
+        }
+        Host.RegisterAsset("RescueParticle", new GameObject("RescueParticle", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+    }
+
+    // The Selection (1-3) of the power-up screen whose text starts with one of the keys' texts, or 0.
+    public static int Choice(Transform popup, params string[] keys)
+    {
+        return 1 + System.Array.FindIndex(Enumerable.Range(1, 3).Select(i => popup.Find("Selection" + i).Find("Text").GetComponent<UnityEngine.UI.Text>().text).ToArray(),
+            t => keys.Any(k => t.StartsWith(LocalizableText.getLocalTextAt(k))));
+    }
+
     // UI/Popup/PopupContinue: PopupContinueHandler and AppAds (added once registered) with Image/Ads (the video button)
     // and UICoins/{Coins, BuyCoins}.
     public static void RegisterPopupContinue()

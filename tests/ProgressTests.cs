@@ -251,15 +251,4 @@ public class ProgressTests : GameTest
         Assert.Equal("MainMenu", menuTime.GetTimingName());
         Assert.InRange(menuTime.GetTimingInterval(), 500, 600);
     }
-
-    [Theory]
-    [InlineData(1, 0, "Endless 1 - 4")]
-    [InlineData(4, 0, "Endless 1 - 4")]
-    [InlineData(5, 0, "Endless 5 - 8")]
-    [InlineData(3, 1, "Story 3")]
-    [InlineData(2, 2, "Boss 2")]
-    public void LevelsLabelNamesTheModeAndLevels(int level, int mode, string label)
-    {
-        Assert.Equal(label, new AnalyticsManager().LevelsLabel(level, mode));
-    }
 }

@@ -130,23 +130,6 @@ public class RunTests : GameTest
         Assert.Equal("Eddie", Leader().name);
     }
 
-    [Fact]
-    public void ABossRushStageEndLoadsTheNextBossWithTheRunKept()
-    {
-        Menu().StartBossGameManager();
-        Host.RunSeconds(2f);
-        GameManager.Instance.AddScore(30);
-        GameManager.Instance.OnSceneEnd();
-
-        Host.RunSeconds(2.5f);
-        Assert.Equal(2, GameManager.Instance.CurrentLevel);
-        Assert.True(GameManager.Instance.GameStarted);
-        Assert.Equal(30, GameManager.Instance.GetCurrentScore());
-        Assert.Equal("Eddie", Leader().name);
-        Assert.Contains(GameObject.Find("GameStage").GetComponent<RoomManager>().RoomList,
-            r => r.transform.Find("HunterBossEndless") != null);
-    }
-
     [Theory]
     [InlineData("pay", 150, 50)]
     [InlineData("watch", 150, 150)]

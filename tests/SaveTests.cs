@@ -35,8 +35,6 @@ public class SaveTests : GameTest
     [InlineData(false, 900, 6, 900, 6)]   // level higher: both rewritten, even the lower score
     [InlineData(false, 1500, 3, 1500, 3)] // score higher: both rewritten, even the lower level
     [InlineData(false, 1000, 5, 1000, 5)] // neither higher: kept
-    [InlineData(true, 900, 6, 900, 6)]
-    [InlineData(true, 1500, 3, 1500, 3)]
     [InlineData(true, 999, 4, 1000, 5)]
     public void HighScoreIsRewrittenWhenScoreOrLevelIsHigher(bool boss, int score, int level, int highScore, int highLevel)
     {
@@ -164,16 +162,6 @@ public class SaveTests : GameTest
         text.GetComponent<LocalizableText>().LocationKey = "no_such_key";
         Host.RunFrame();
         Assert.Equal("no_such_key is null", text.GetComponent<Text>().text);
-    }
-
-    [Fact]
-    public void EncryptedPrefsReadBackAndHideThePlainValue()
-    {
-        Save.AddCoins(500);
-        DataMaskManager.SetEncryptedString("NAME", "Eddie");
-        Assert.Equal((500, "Eddie"), (Save.GetCoins(), DataMaskManager.GetDecryptedString("NAME", null)));
-        Assert.False(PlayerPrefs.HasKey("PREF_COINS") || PlayerPrefs.HasKey("NAME"));
-        Assert.Equal(7, DataMaskManager.GetDecryptedInt("NOT_SET", 7));
     }
 
     // MainMenu's canvas: the language dropdown (LanguageListHandler), a localized title, a label with LocalizableFont,

@@ -19,17 +19,14 @@ public class WeaponTests : GameTest
         Box("Floor", "Obstacles", 0f, -0.5f, 40f, 1f);
     }
 
+    // The party leader as the game spawns it at the checkpoint; aliens 6-11 get their weapon added.
     static ShootBase Alien(int index, System.Type type)
     {
-        GameObject alien = GameManager.Instance.CreateAlien(index);
-        if (alien.GetComponents<ShootBase>().Length == 0) alien.AddComponent(type);
-        alien.GetComponent<CharControl>().ReceivePlayerInput = true;   // the party leader, as GameManager spawns it
-        alien.GetComponent<CharControl>().CloneNumber = -1;
-        GOMacros.SetVisible(alien, true);
-        alien.transform.SetParent(GameObject.Find("GameStage").transform);
-        alien.transform.position = new Vector3(0f, 0.5f, 0f);
-        alien.SetActive(true);
-        return alien.GetComponent<ShootBase>();
+        GameManager.Instance.LastCheckpoint = new Vector3(0f, 0.5f, 0f);
+        GameManager.Instance.SetStarter(index);
+        GameManager.Instance.ContinueAlien();
+        GameObject alien = Camera.main.GetComponent<CameraTarget>().targetObject;
+        return alien.GetComponent<ShootBase>() ?? (ShootBase)alien.AddComponent(type);
     }
 
     static T Alien<T>(int index) where T : ShootBase { return (T)Alien(index, typeof(T)); }
