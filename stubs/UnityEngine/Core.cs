@@ -125,10 +125,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)_components.FirstOrDefault(c => c is T); }
         public T[] GetComponents<T>() { return _components.OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            foreach (GameObject g in Hierarchy(includeInactive))
+            foreach (GameObject g in Hierarchy(false))
             {
                 T c = g.GetComponent<T>();
                 if (c != null) return c;
@@ -139,15 +138,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return Hierarchy(includeInactive).SelectMany(g => g._components.OfType<T>()).ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
         }
         public T[] GetComponentsInParent<T>()
         {
@@ -174,9 +164,8 @@ namespace UnityEngine
             bool received = false;
             for (Transform t = _transform; t != null; t = t.parent)
                 received |= Messages.Send(t.gameObject, methodName, value, true, SendMessageOptions.DontRequireReceiver);
-            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogWarning("SendMessage " + methodName + " has no receiver!");
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.Log("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
     }
 
     public class Component : Object
@@ -186,22 +175,14 @@ namespace UnityEngine
         public GameObject gameObject { get { return _go; } }
         public Transform transform { get { return _go == null ? null : _go.transform; } }
         public override string name { get { return _go.name; } set { _go.name = value; } }
-        public string tag { get { return _go.tag; } set { _go.tag = value; } }
-        public bool CompareTag(string tag) { return _go.tag == tag; }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return _go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return _go.GetComponentsInParent<T>(); }
         public void SendMessage(string methodName) { _go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _go.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { _go.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { _go.SendMessage(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { _go.SendMessageUpwards(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -218,7 +199,6 @@ namespace UnityEngine
                     Lifecycle.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -226,11 +206,9 @@ namespace UnityEngine
         internal bool _awoken, _started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { Host.StopCoroutines(this); }
     }
 
-    public class YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour Owner;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
@@ -239,12 +217,12 @@ namespace UnityEngine
         internal int ResumeFrame;
         internal bool Done;
     }
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     // Unity's message dispatch: the most-derived declaration of a name, private ones included.
     static class Messages
@@ -281,11 +259,11 @@ namespace UnityEngine
                     received = true;
                     MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == 1 && hasValue && Accepts(x.GetParameters()[0].ParameterType, value))
                                    ?? methods.FirstOrDefault(x => x.GetParameters().Length == 0);
-                    if (m == null) { Debug.LogError("Failed to call function " + name + " of class " + c.GetType().Name); continue; }
+                    if (m == null) { Debug.Log("Failed to call function " + name + " of class " + c.GetType().Name); continue; }
                     Host.Invoke(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogWarning("SendMessage " + name + " has no receiver!");
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.Log("SendMessage " + name + " has no receiver!");
             return received;
         }
 
@@ -393,7 +371,7 @@ namespace UnityEngine
         {
             if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return f.DeclaringType.Assembly == StubAssembly;
             if (f.DeclaringType.Assembly == StubAssembly) return true;
-            return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+            return !f.IsInitOnly && f.IsPublic;
         }
 
         internal static void CopyFields(object from, object to, Dictionary<object, object> map)
@@ -445,7 +423,4 @@ namespace UnityEngine
             return clone;
         }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }

@@ -17,8 +17,8 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
         static float _fixedAccumulator;
 
-        public static float FrameTime = 1f / 60f;
-        public static int FrameCount { get; private set; }
+        const float FrameTime = 1f / 60f;
+        static int FrameCount;
         // Exceptions thrown by game code inside the player loop: logged, as Unity does, and kept here.
         public static readonly List<Exception> Errors = new List<Exception>();
         public static readonly List<string> LogLines = new List<string>();
@@ -153,7 +153,7 @@ namespace UnityEngine
         internal static void Report(Exception e)
         {
             Errors.Add(e);
-            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            Debug.Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -216,20 +216,17 @@ namespace UnityEngine
         public static float deltaTime { get { return _inFixed ? _fixedDeltaTime : _deltaTime; } }
         public static float fixedDeltaTime { get { return _fixedDeltaTime; } set { _fixedDeltaTime = value; } }
         public static float time { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get { return _timeScale; } set { _timeScale = value; } }
-        public static int frameCount { get { return Host.FrameCount; } }
 
         internal static void BeginFrame(float realDelta)
         {
-            unscaledDeltaTime = realDelta;
             _deltaTime = realDelta * _timeScale;
             time += _deltaTime;
         }
 
         internal static void Reset()
         {
-            _deltaTime = 0f; _fixedDeltaTime = 0.02f; _timeScale = 1f; _inFixed = false; time = 0f; unscaledDeltaTime = 0f;
+            _deltaTime = 0f; _fixedDeltaTime = 0.02f; _timeScale = 1f; _inFixed = false; time = 0f;
         }
     }
 }

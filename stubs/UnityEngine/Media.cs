@@ -73,7 +73,6 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { _system = system; }
             public bool enabled { get { return _system._emissionEnabled; } set { _system._emissionEnabled = value; } }
             public MinMaxCurve rate { get { return _system._emissionRate; } set { _system._emissionRate = value; } }
-            public int burstCount { get { return _system._bursts.Length; } }
             public void SetBursts(Burst[] bursts) { _system._bursts = (Burst[])bursts.Clone(); }
         }
 

@@ -48,9 +48,9 @@ namespace UnityEngine
     public enum RigidbodyInterpolation2D { None = 0 }
     public enum CollisionDetectionMode2D { Discrete = 0 }
     // NotSleeping is not in Unity; CollisionControl2D names it.
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2, NotSleeping = 3 }
+    public enum RigidbodySleepMode2D { StartAwake = 1, NotSleeping = 3 }
     [System.Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
+    public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
     // Kinematic only: the body's position is the transform's.
     public class Rigidbody2D : Component
@@ -86,11 +86,11 @@ namespace UnityEngine
         const int DefaultRaycastLayers = ~(1 << 2); // every layer but "Ignore Raycast", Unity's default
         static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(origin, direction, distance, layerMask).FirstOrDefault();
         }
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(origin, direction, distance, layerMask).ToArray();
         }
@@ -136,7 +136,7 @@ namespace UnityEngine
         // Hits by distance; a ray that starts inside a box hits it at distance 0.
         static IEnumerable<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            Vector2 d = direction.normalized;
+            Vector2 d = ((Vector3)direction).normalized;
             var hits = new List<RaycastHit2D>();
             foreach (Collider2D c in Colliders(layerMask))
             {

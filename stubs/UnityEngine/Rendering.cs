@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1 }
-    public enum ReflectionProbeUsage { Off = 0, BlendProbes = 1 }
+    public enum ShadowCastingMode { Off = 0 }
+    public enum ReflectionProbeUsage { Off = 0 }
 }
 
 namespace UnityEngine
@@ -36,8 +36,8 @@ namespace UnityEngine
         public Material sharedMaterial { get { return _material; } set { _material = value; } }
         public bool receiveShadows { get; set; } = true;
         public bool useLightProbes { get; set; } = true;
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
-        public Rendering.ReflectionProbeUsage reflectionProbeUsage { get; set; } = Rendering.ReflectionProbeUsage.BlendProbes;
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
+        public Rendering.ReflectionProbeUsage reflectionProbeUsage { get; set; }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -70,7 +70,7 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         Vector2 _size;
-        public Sprite() { }
+        internal Sprite() { }   // a blank placeholder (Resources)
         // For the host and tests: a sprite of this size in world units, pivot at its centre.
         public Sprite(string name, Vector2 size) { this.name = name; _size = size; }
         public Bounds bounds { get { return new Bounds(Vector3.zero, _size); } }
@@ -98,7 +98,7 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D() { }
+        internal Texture2D() { }   // a blank placeholder (Resources)
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
@@ -144,7 +144,16 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public bool overrideSorting { get; set; }
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
+        // No canvas above it.
+        public bool isRootCanvas
+        {
+            get
+            {
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                    if (t.GetComponent<Canvas>() != null) return false;
+                return true;
+            }
+        }
     }
 
     public sealed class Camera : Behaviour

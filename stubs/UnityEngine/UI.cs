@@ -37,15 +37,12 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (Delegate call in Calls()) ((UnityAction<T0>)call)(arg0); }
     }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour { }
-
     public class BaseEventData { }
 
     public enum EventTriggerType { PointerEnter = 0, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
@@ -66,7 +63,7 @@ namespace UnityEngine.EventSystems
         // Host hook (not Unity API): the event system delivers an event of this type, as a touch would.
         public void Fire(EventTriggerType type)
         {
-            if (!isActiveAndEnabled) return;
+            if (!enabled || !gameObject.activeInHierarchy) return;
             var data = new BaseEventData();
             for (int i = 0; i < triggers.Count; i++)
                 if (triggers[i].eventID == type && triggers[i].callback != null) triggers[i].callback.Invoke(data);
@@ -76,7 +73,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
@@ -87,11 +84,9 @@ namespace UnityEngine.UI
         void Awake() { if (!(transform is RectTransform)) gameObject.AddComponent<RectTransform>(); }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple = 0, Tiled = 2 }
+        public enum Type { Tiled = 2 }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }
@@ -107,7 +102,7 @@ namespace UnityEngine.UI
 
     public enum HorizontalWrapMode { Wrap = 0 }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         string _text = "";
 
@@ -120,7 +115,7 @@ namespace UnityEngine.UI
         public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable { get; set; } = true;
         public virtual void OnDeselect(BaseEventData eventData) { }
@@ -136,7 +131,7 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         float _size = 0.2f;
-        public float size { get { return _size; } set { _size = Mathf.Clamp01(value); } }
+        public float size { get { return _size; } set { _size = Mathf.Clamp(value, 0f, 1f); } }
     }
 
     public class Dropdown : Selectable
@@ -144,7 +139,7 @@ namespace UnityEngine.UI
         public int value { get; set; }
     }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : MonoBehaviour
     {
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
