@@ -1,5 +1,6 @@
 // Stands in for the GAF player (Flash animations in Unity): clip components that draw nothing, count their frames
-// in scaled game time while playing, fire their frame triggers, and raise on_stop_play once when they reach the end.
+// in scaled game time while playing, fire their frame triggers (frame 1's when playing starts there), and raise
+// on_stop_play once when they reach the end.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,51 +19,57 @@ namespace GAFInternal.Core
 {
     public class GAFBaseClip : MonoBehaviour
     {
-        // Set by whoever builds the clip (a prefab or a test); GAF reads them from the clip's asset and settings.
+        const float FrameRate = 30f;
+
+        // Set by whoever builds the clip (a prefab or a test); GAF reads it from the clip's asset.
         public uint framesCount = 1;
-        public float targetFPS = 30f;
-        public bool playAutomatically = true;
 
         public event Action<GAFBaseClip> on_stop_play;
 
         readonly List<(uint frame, Action<GAFBaseClip> callback)> _triggers = new List<(uint, Action<GAFBaseClip>)>();
         bool _playing;
+        bool _firstFrameDue;
         float _time;
 
         public uint currentFrameNumber { get; private set; } = 1;
-        public uint getFramesCount() { return framesCount; }
         public bool isPlaying() { return _playing; }
 
         public void addTrigger(Action<GAFBaseClip> callback, uint frameNumber) { _triggers.Add((frameNumber, callback)); }
 
+        // Playing from frame 1 shows frame 1: its triggers fire at the clip's next tick, so that triggers added
+        // right after play() (in a Start that runs before that tick) fire too.
         public void play()
         {
             if (_playing) return;
             if (currentFrameNumber >= framesCount) { currentFrameNumber = 1; _time = 0f; }
             _playing = true;
+            _firstFrameDue = currentFrameNumber == 1;
         }
 
-        public void stop()
-        {
-            if (!_playing) return;
-            _playing = false;
-            on_stop_play?.Invoke(this);
-        }
-
-        void Start() { if (playAutomatically) play(); }
+        void Start() { play(); }
 
         void Update()
         {
             if (!_playing) return;
+            if (_firstFrameDue) { _firstFrameDue = false; FireTriggers(); }
             _time += Time.deltaTime;
-            uint frame = (uint)Math.Min(framesCount, 1 + Math.Floor(_time * targetFPS));
-            while (currentFrameNumber < frame && _playing)
+            uint frame = (uint)Math.Min(framesCount, 1 + Math.Floor(_time * FrameRate));
+            while (currentFrameNumber < frame)
             {
                 currentFrameNumber++;
-                foreach (var t in _triggers.ToArray())
-                    if (t.frame == currentFrameNumber) t.callback(this);
+                FireTriggers();
             }
-            if (_playing && _time * targetFPS >= framesCount) stop();
+            if (_time * FrameRate >= framesCount)
+            {
+                _playing = false;
+                on_stop_play?.Invoke(this);
+            }
+        }
+
+        void FireTriggers()
+        {
+            foreach (var t in _triggers.ToArray())
+                if (t.frame == currentFrameNumber) t.callback(this);
         }
     }
 }
