@@ -357,9 +357,9 @@ public class MenuTests : GameTest
         Common("MapScreen");
         Prefabs.RegisterDialog();
         Host.RegisterAsset("UI/Dialog/CanvasDialog", new GameObject("CanvasDialog", typeof(RectTransform), typeof(Canvas)));
-        var beep = new AudioClip { name = "beep" };
+        AudioClip beep = new AudioClip { name = "beep" }, boom = new AudioClip { name = "boom" };
         Host.RegisterAsset("Movies/a", Clip("a", 6, new MovieSounds { Frame = 2, Sound = beep }));
-        Host.RegisterAsset("Movies/b", Clip("b", 12));
+        Host.RegisterAsset("Movies/b", Clip("b", 12, new MovieSounds { Frame = 1, Sound = boom }));
         var prefab = new GameObject("1_Test", typeof(RectTransform));
         Prefabs.Node(prefab, "Image");
         Prefabs.Node(prefab, "Dim", typeof(Image), typeof(Button));
@@ -377,7 +377,7 @@ public class MenuTests : GameTest
         Host.RunSeconds(0.25f);
         Assert.Null(image.Find("a(Clone)"));
         Assert.True(image.Find("b(Clone)").GetComponent<GAF.Core.GAFMovieClip>().isPlaying());
-        Assert.Contains(GameObject.Find("Main Camera").GetComponents<AudioSource>().SelectMany(s => s.OneShots), s => s.clip == beep);
+        Assert.Equal(new[] { beep, boom }, GameObject.Find("Main Camera").GetComponents<AudioSource>().SelectMany(s => s.OneShots).Select(s => s.clip));
 
         Host.RunSeconds(0.4f);
         DialogBoxHandler dialog = GameObject.Find("CanvasDialog").GetComponentInChildren<DialogBoxHandler>();
