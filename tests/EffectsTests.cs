@@ -17,7 +17,7 @@ public class EffectsTests : GameTest
         var warning = new GameObject("Image", typeof(SpriteRenderer));
         warning.AddComponent<PulseSprite>().SetDuration(1f);
         var soldier = new GameObject("Soldier", typeof(SpriteRenderer));
-        soldier.GetComponent<SpriteRenderer>().sprite = new Sprite("soldier", Vector2.one);
+        soldier.GetComponent<SpriteRenderer>().sprite = new Sprite("soldier", new Vector2(1f, 1f));
         GameObject dust = Child(soldier, "Disintegrate", typeof(SpriteRenderer), typeof(DisintegrateAnim));
         var walker = new GameObject("Walker", typeof(PlayWalkAnim));
         Animator rig = Child(walker, "Rig", typeof(Animator)).GetComponent<Animator>();
@@ -35,7 +35,7 @@ public class EffectsTests : GameTest
         Host.RunFrames(9);
         Assert.Equal(active, drone.GetComponent<SpriteRenderer>().color);
         Assert.Equal(active, bullet.GetComponent<SpriteRenderer>().color);
-        Assert.Equal(Vector3.one, warning.transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), warning.transform.localScale);
         Assert.Same(soldier.GetComponent<SpriteRenderer>().sprite, dust.GetComponent<SpriteRenderer>().sprite);
         Assert.Equal("disInMask", soldier.GetComponent<SpriteRenderer>().material.name);
         Assert.Equal("Walk", rig.PlayedState);
@@ -52,7 +52,7 @@ public class EffectsTests : GameTest
 
         Host.RunFrames(26);
         Assert.Null(warning.GetComponent<PulseSprite>());
-        Assert.Equal(Vector3.one, warning.transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), warning.transform.localScale);
     }
 
     [Fact]
@@ -176,7 +176,7 @@ public class EffectsTests : GameTest
         play.GetComponent<EventTrigger>().Fire(EventTriggerType.PointerUp);
         play.GetComponent<Button>().onClick.Invoke();
         Host.RunSeconds(0.2f);
-        Assert.Equal(Vector3.one, play.transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), play.transform.localScale);
         Assert.Contains("[Analytics] ButtonPress > MainMenu_Play", Host.LogLines);
 
         boost.GetComponent<NotifIconHandler>().AddIcon();

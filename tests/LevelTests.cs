@@ -429,10 +429,10 @@ public class LevelTests : GameTest
         var civ = (GameObject)Object.Instantiate(AssetManager.Instance.Load("Civilian"));
         Assert.Contains(civ.GetComponent<DragonBonesSprite>().DragonBonesPath, new[] { "Sprites/Humans/Civilian2/DragonBones", "Sprites/Humans/Civilian3/DragonBones" });
 
-        var floor = new Sprite("floor1", Vector2.one);
+        var floor = new Sprite("floor1", new Vector2(1f, 1f));
         Host.RegisterAsset("Atlases/Stage2Tiles", new Atlas { Items = new Object[] { floor } });
         var tile = new GameObject("Tile", typeof(SpriteRenderer));
-        tile.GetComponent<SpriteRenderer>().sprite = new Sprite("floor1", Vector2.one);
+        tile.GetComponent<SpriteRenderer>().sprite = new Sprite("floor1", new Vector2(1f, 1f));
         tile.AddComponent<ReplaceTileset>();
         GameObject loop = new GameObject("Loop", typeof(LoopingBackgrounds));
         GameObject quad = new GameObject("Quad", typeof(MeshRenderer), typeof(QuadTextureParallax));

@@ -114,7 +114,7 @@ public class MenuTests : GameTest
         SaveManager.Instance.SetHighScoreEndless(1234, 9);
         SaveManager.Instance.SetEndlessUnlocked(true);
         GameManager.Instance.Mode = GameMode.CAMPAIGN;
-        var loading = new Sprite("loading1", Vector2.one);
+        var loading = new Sprite("loading1", new Vector2(1f, 1f));
         Host.RegisterAsset("Sprites/Stages/Stage1/loading", loading);
         Transform panes = MainMenu().transform;
         Host.RunSeconds(1f);
@@ -167,7 +167,7 @@ public class MenuTests : GameTest
         Prefabs.Register();
         string[] art = Enumerable.Range(1, 4).SelectMany(d => Enumerable.Range(0, 4).Select(s => "dest_00" + d + s))
             .Concat(new[] { "light_0001", "light_0002", "light_flare" }).ToArray();
-        Host.RegisterAsset("Atlases/Stage1Tiles", new Atlas { Items = art.Select(n => new Sprite(n, Vector2.one)).ToArray() });
+        Host.RegisterAsset("Atlases/Stage1Tiles", new Atlas { Items = art.Select(n => new Sprite(n, new Vector2(1f, 1f))).ToArray() });
         Host.RegisterAsset("Civilian", new GameObject("Civilian"));
         Host.RegisterAsset("Destructible", new GameObject("Destructible", typeof(SpriteRenderer), typeof(DestructibleLife), typeof(CameraParallax)));
         Host.RegisterAsset("LightFlare", new GameObject("LightFlare", typeof(SpriteRenderer)));
@@ -270,7 +270,7 @@ public class MenuTests : GameTest
         Vector3 at = sparks.transform.localPosition;
         Host.RunSeconds(0.3f);
         Assert.True(At("CanvasTransition/Popup/PausePopup").activeInHierarchy);
-        Assert.Equal(Vector3.one, At("CanvasTransition/Popup/PausePopup").transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), At("CanvasTransition/Popup/PausePopup").transform.localScale);
         Assert.False(alien.GetComponent<CharControl>().enabled || alien.GetComponent<Entity>().enabled);
         Assert.False(alien.GetComponent<Animator>().enabled);
         Assert.False(sparks.GetComponent<ParticleSystem>().isPlaying);

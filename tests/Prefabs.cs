@@ -243,14 +243,14 @@ public static class Prefabs
             var g = new GameObject(name, c);
             g.layer = LayerMask.NameToLayer(layer);
             g.AddComponent<SpriteRenderer>();
-            g.AddComponent<BoxCollider2D>().size = Vector2.one;
+            g.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1f);
             return g;
         }
         string[] art = new[] { "corner", "left", "right", "light_0001", "light_0002", "light_flare", "Spike" }
             .Concat(Enumerable.Range(1, 5).Select(i => "floor" + i)).Concat(Enumerable.Range(1, 3).Select(i => "crate" + i))
             .Concat(Enumerable.Range(1, 4).SelectMany(d => Enumerable.Range(0, 4).Select(k => "dest_00" + d + k))).ToArray();
         for (int stage = 1; stage <= 5; stage++)
-            Host.RegisterAsset("Atlases/Stage" + stage + "Tiles", new Atlas { Items = art.Select(n => new Sprite(n, Vector2.one)).ToArray() });
+            Host.RegisterAsset("Atlases/Stage" + stage + "Tiles", new Atlas { Items = art.Select(n => new Sprite(n, new Vector2(1f, 1f))).ToArray() });
         Host.RegisterAsset("RoomBackground", new GameObject("RoomBackground", typeof(SpriteRenderer)));
         Host.RegisterAsset("RoomWall", Box("RoomWall", "Obstacles", typeof(WallProperties)));
         Host.RegisterAsset("RoomDoor", Box("RoomDoor", "Obstacles", typeof(WallProperties)));

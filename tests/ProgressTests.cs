@@ -224,7 +224,7 @@ public class ProgressTests : GameTest
 
         Assert.True(popup.activeSelf);
         Assert.False(popup.transform.Find("PausePopup").gameObject.activeSelf);
-        Assert.Equal(Vector3.one, pre.transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), pre.transform.localScale);
         Assert.Equal(new[] { "Abductor", "Mod Collector", "Power Hungry" }, SlotNames(list).OrderBy(n => n));
     }
 

@@ -220,7 +220,7 @@ public class ShopTests : GameTest
         IAPManager.Instance.Initialized = true;
         IAPManager.Instance.PurchasesSucceed = true;
         PopupShopHandler shop = Shop(100);
-        shop.SendMessage(button);
+        shop.gameObject.SendMessage(button);
         Host.RunSeconds(0.2f);
         Assert.Equal(100 + coins, SaveManager.Instance.GetCoins());
         Assert.Equal((100 + coins).ToString("D6"), TextAt("UICoins/Coins"));
@@ -237,7 +237,7 @@ public class ShopTests : GameTest
         IAPManager.Instance.Initialized = true;
         IAPManager.Instance.PurchasesSucceed = true;
         PopupShopHandler shop = Shop(0);
-        shop.SendMessage(button);
+        shop.gameObject.SendMessage(button);
         Host.RunSeconds(0.5f);
 
         Assert.True(SaveManager.Instance.GetStoryPurchased());

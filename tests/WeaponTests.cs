@@ -227,7 +227,7 @@ public class WeaponTests : GameTest
         soldier.gameObject.AddComponent<RiotShield>();
         ShotgunShoot lucy = Alien<ShotgunShoot>(3);
         Host.RunFrame();
-        lucy.SendMessage("OnDoubleJump");
+        lucy.gameObject.SendMessage("OnDoubleJump");
         Host.RunFrames(3);
         Assert.Equal(100 - damage, soldier.GetHealth());
         Assert.Equal(upgrade, GameObject.Find("GameStage").transform.Find("LucySlam") != null);
