@@ -35,10 +35,7 @@ public class BossTests : GameTest
         Box("Floor", "Obstacles", 0f, -0.5f, 30f, 1f);
         Box("WallLeft", "Obstacles", -14.5f, 5f, 1f, 12f);
         Box("WallRight", "Obstacles", 14.5f, 5f, 1f, 12f);
-        GameManager.Instance.LastCheckpoint = new Vector3(0f, 2f, 0f);
-        GameManager.Instance.SetStarter(6);
-        GameManager.Instance.ContinueAlien();
-        Entity player = Camera.main.GetComponent<CameraTarget>().targetObject.GetComponent<Entity>();
+        Entity player = Prefabs.Leader(6, new Vector3(0f, 2f, 0f)).GetComponent<Entity>();
         Host.RunFrame();
         player.AddMaxHealth(970);
         player.SetHealth(1000);

@@ -29,11 +29,9 @@ public class EnemyTests : GameTest
         Box("WallLeft", "Obstacles", -8.5f, 5f, 1f, 12f);
         Box("WallRight", "Obstacles", 8.5f, 5f, 1f, 12f);
         if (playerX == null) return null;
-        GameManager.Instance.LastCheckpoint = new Vector3(playerX.Value, 0.5f, 0f);
-        GameManager.Instance.SetStarter(6);
-        GameManager.Instance.ContinueAlien();
+        GameObject alien = Prefabs.Leader(6, new Vector3(playerX.Value, 0.5f, 0f));
         Host.RunFrame();
-        return Camera.main.GetComponent<CameraTarget>().targetObject;
+        return alien;
     }
 
     static GameObject Spawn(string path, float x, float y = 0.5f)

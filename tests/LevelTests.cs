@@ -143,11 +143,9 @@ public class LevelTests : GameTest
         Prefabs.Node(icon, "Ammo/Text", typeof(Text));
         (list.GetComponent<PowerListHandler>() ?? list.AddComponent<PowerListHandler>()).Prefab = icon;
         Host.RunFrame();   // the scene's objects start before the party comes in
-        GameManager.Instance.LastCheckpoint = new Vector3(0f, 1f, 0f);
-        GameManager.Instance.SetStarter(starter);
-        GameManager.Instance.ContinueAlien();
+        GameObject alien = Prefabs.Leader(starter, new Vector3(0f, 1f, 0f));
         Host.RunFrame();
-        return cam.GetComponent<CameraTarget>().targetObject;
+        return alien;
     }
 
     static GameObject Spawn(string path, Vector3 at)

@@ -75,10 +75,7 @@ public class MenuTests : GameTest
         Prefabs.RegisterAlien();
         GameManager.Instance.GameStarted = true;
         cam.AddComponent<CameraTarget>();
-        GameManager.Instance.LastCheckpoint = new Vector3(0f, 0.5f, 0f);
-        GameManager.Instance.SetStarter(6);
-        GameManager.Instance.ContinueAlien();
-        return cam.GetComponent<CameraTarget>().targetObject;
+        return Prefabs.Leader(6, new Vector3(0f, 0.5f, 0f));
     }
 
     static void Box(GameObject parent, string name, string layer, Vector2 position, Vector2 size)

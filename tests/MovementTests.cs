@@ -26,10 +26,7 @@ public class MovementTests : GameTest
         Box("Floor", "Obstacles", 0f, -0.5f, 20f, 1f);
         Box("WallLeft", "Obstacles", -8.5f, 5f, 1f, 12f);
         Box("WallRight", "Obstacles", 8.5f, 5f, 1f, 12f);
-        GameManager.Instance.LastCheckpoint = new Vector3(0f, 2f, 0f);
-        GameManager.Instance.SetStarter(6);
-        GameManager.Instance.ContinueAlien();
-        return Camera.main.GetComponent<CameraTarget>().targetObject;
+        return Leader(6, new Vector3(0f, 2f, 0f));
     }
 
     // CanvasGamepad/Controls (the in-game UI's, if there): VirtualPadHandler with the Left and Right buttons (EventTriggers).

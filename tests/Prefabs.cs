@@ -322,6 +322,15 @@ public static class Prefabs
         doors.FadeLoad = Node(transition, "LoadingFade", typeof(UnityEngine.UI.Image));
     }
 
+    // The party leader as the game spawns it: the starter at the checkpoint (GameManager.ContinueAlien), followed by the camera.
+    public static GameObject Leader(int starter, Vector3 checkpoint)
+    {
+        GameManager.Instance.LastCheckpoint = checkpoint;
+        GameManager.Instance.SetStarter(starter);
+        GameManager.Instance.ContinueAlien();
+        return Camera.main.GetComponent<CameraTarget>().targetObject;
+    }
+
     // The in-game UI (UI/InGame/RandomMissionUI) in place of the scene's plain CanvasUI, with the power-up screen:
     // PowerUpScreenHandler on CanvasUI, PowerUpPopup/Selection1-3 (EventTrigger) with {Image, Text}, and RescueParticle.
     public static void PowerUpScreen()

@@ -22,10 +22,7 @@ public class WeaponTests : GameTest
     // The party leader as the game spawns it at the checkpoint; aliens 6-11 get their weapon added.
     static ShootBase Alien(int index, System.Type type)
     {
-        GameManager.Instance.LastCheckpoint = new Vector3(0f, 0.5f, 0f);
-        GameManager.Instance.SetStarter(index);
-        GameManager.Instance.ContinueAlien();
-        GameObject alien = Camera.main.GetComponent<CameraTarget>().targetObject;
+        GameObject alien = Leader(index, new Vector3(0f, 0.5f, 0f));
         return alien.GetComponent<ShootBase>() ?? (ShootBase)alien.AddComponent(type);
     }
 
