@@ -202,6 +202,9 @@ public class MenuTests : GameTest
         Assert.Equal(0, OneShots());
         Assert.False(SaveManager.Instance.GetAudioOn());
         Assert.Equal("img_audio_off", Icon("CanvasTransition/Popup/PausePopup/Image/Sound/Image"));
+        Escape();
+        Escape();
+        Assert.False(Bgm().isPlaying); // resuming from the pause keeps the music off
 
         settings.GetComponent<SettingsAudio>().DoToggleSound();
         AudioManager.Instance.PlayOneShot(new AudioClip());

@@ -32,11 +32,12 @@ public class SaveTests : GameTest
     }
 
     [Theory]
-    [InlineData(false, 900, 6, 900, 6)]   // level higher: both rewritten, even the lower score
-    [InlineData(false, 1500, 3, 1500, 3)] // score higher: both rewritten, even the lower level
+    [InlineData(false, 900, 6, 1000, 6)]  // level higher: the level is rewritten, the higher score kept
+    [InlineData(false, 1500, 3, 1500, 5)] // score higher: the score is rewritten, the higher level kept
     [InlineData(false, 1000, 5, 1000, 5)] // neither higher: kept
+    [InlineData(true, 900, 6, 1000, 6)]
     [InlineData(true, 999, 4, 1000, 5)]
-    public void HighScoreIsRewrittenWhenScoreOrLevelIsHigher(bool boss, int score, int level, int highScore, int highLevel)
+    public void HighScoreAndHighLevelEachKeepTheHigherValue(bool boss, int score, int level, int highScore, int highLevel)
     {
         Action<int, int> set = boss ? Save.SetHighScoreBoss : Save.SetHighScoreEndless;
         set(1000, 5);

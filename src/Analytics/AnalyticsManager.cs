@@ -133,7 +133,7 @@ public class AnalyticsManager
 	public void LogScreenEnter(string name)
 	{
 		grabAnalyticsObject();
-		if (name != _currentScene)
+		if (splitName(name) != _currentScene)
 		{
 			LogScreenExit(_currentScene);
 		}
@@ -291,10 +291,11 @@ public class AnalyticsManager
 		types.Add (AnalyticsManager.LabelCampaign);
 		types.Add (AnalyticsManager.LabelBoss);
 		types.Add (AnalyticsManager.LabelAds);
+		int mode = sessionType;
 		if (cost == 0)
 			sessionType = 3;
-		_sdk.LogEvent(new EventHitBuilder().SetEventCategory(CatContinues).SetEventAction(types[sessionType]).SetEventLabel(LevelsLabel(level, sessionType)).SetEventValue((long)cost));
-		Trace.Log("[Analytics] " + CatContinues + " > " + types[sessionType] + " > " + LevelsLabel(level, sessionType));
+		_sdk.LogEvent(new EventHitBuilder().SetEventCategory(CatContinues).SetEventAction(types[sessionType]).SetEventLabel(LevelsLabel(level, mode)).SetEventValue((long)cost));
+		Trace.Log("[Analytics] " + CatContinues + " > " + types[sessionType] + " > " + LevelsLabel(level, mode));
 	}
 
 	public void LogAlienStart(string name, int sessionType, int level)

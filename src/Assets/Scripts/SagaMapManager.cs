@@ -100,7 +100,7 @@ public class SagaMapManager {
 				lData.score = DataMaskManager.GetDecryptedInt(levelKey(sData.index, lData.index, "SCORE"), 0);
 				lData.stars = DataMaskManager.GetDecryptedInt(levelKey(sData.index, lData.index, "STARS"), 0);
 				lData.unlocked = DataMaskManager.GetDecryptedInt(levelKey(sData.index, lData.index, "UNLOCKED"), 0) == 1;
-				lData.didDialog = false;
+				lData.didDialog = DataMaskManager.GetDecryptedInt(levelKey(sData.index, lData.index, "DIALOG"), 0) == 1;
 				sData.levels.Add(lData);
 			}
 			sData.lastLevel = DataMaskManager.GetDecryptedInt(sectorKey(sData.index, "LASTLEVEL"), 1);

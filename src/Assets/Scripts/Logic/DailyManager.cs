@@ -61,7 +61,7 @@ public class DailyManager
 		System.DateTime today = System.DateTime.Today;
 		System.DateTime nowTime = System.DateTime.Now;
 		System.DateTime nexDailyTime = System.DateTime.Today;
-		int hourDiff = 0;
+		float hourDiff = 0;
 
 		string startTick = DataMaskManager.GetDecryptedString( key, "null" );
 		if( startTick.Equals( "null" ) )
@@ -81,7 +81,7 @@ public class DailyManager
 
 		while( nowTime.Ticks > nexDailyTime.Ticks )
 		{
-			hourDiff = today.Hour + nexDailyTime.Hour - startTime.Hour;
+			hourDiff = today.Hour + nexDailyTime.Hour + nexDailyTime.Minute / 60f - startTime.Hour - startTime.Minute / 60f;
 			nexDailyTime = nexDailyTime.AddHours( hours );
 		}
 

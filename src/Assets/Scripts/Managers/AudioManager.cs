@@ -79,7 +79,7 @@ public class AudioManager : MonoBehaviour
 	public void PauseBackground( bool pause )
 	{
 		if( pause ) _bgm.Pause();
-		else _bgm.Play();
+		else if( SoundEnabled ) _bgm.Play();
 	}
 
 	public void ToggleSound()

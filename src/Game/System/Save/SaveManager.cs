@@ -1044,8 +1044,8 @@ public class SaveManager
 
         if (lastScore > highScore || level > highLvl)
         {
-            DataMaskManager.SetEncryptedInt(HIGH_LVL_ENDLESS, level);
-            DataMaskManager.SetEncryptedInt(HIGH_SCORE_ENDLESS, lastScore);
+            DataMaskManager.SetEncryptedInt(HIGH_LVL_ENDLESS, Mathf.Max(level, highLvl));
+            DataMaskManager.SetEncryptedInt(HIGH_SCORE_ENDLESS, Mathf.Max(lastScore, highScore));
         }
     }
     #endregion
@@ -1068,8 +1068,8 @@ public class SaveManager
 
         if (lastScore > highScore || level > highLvl)
         {
-            DataMaskManager.SetEncryptedInt(HIGH_LVL_BOSS, level);
-            DataMaskManager.SetEncryptedInt(HIGH_SCORE_BOSS, lastScore);
+            DataMaskManager.SetEncryptedInt(HIGH_LVL_BOSS, Mathf.Max(level, highLvl));
+            DataMaskManager.SetEncryptedInt(HIGH_SCORE_BOSS, Mathf.Max(lastScore, highScore));
         }
     }
     #endregion
