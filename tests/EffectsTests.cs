@@ -245,6 +245,20 @@ public class EffectsTests : GameTest
         Assert.Equal((3, 2), (film.GetComponent<SnapReport>().Snaps, film.GetComponent<SnapReport>().AutoSelects));
     }
 
+    // Drawn again after an item is added, a film lists each item once, in order.
+    [Fact]
+    public void FilmsDrawnAgainListEachItemOnce()
+    {
+        GameObject scroll = Film<ScrollFilmLayer>(3), carousel = Film<CarouselFilmLayer>(3);
+        Host.RunFrame();
+        Prefabs.Node(scroll, "Viewport/Content/Item3", typeof(Image));
+        Prefabs.Node(carousel, "Viewport/Content/Item3", typeof(Image));
+        scroll.GetComponent<ScrollFilmLayer>().DrawItems();
+        carousel.GetComponent<CarouselFilmLayer>().DrawItems();
+        Assert.Equal(Items(scroll), scroll.GetComponent<ScrollFilmLayer>().GetItems());
+        Assert.Equal(Items(carousel), carousel.GetComponent<CarouselFilmLayer>().GetItems());
+    }
+
     // The receiver of the film layers' OnScrollSnap / OnAutoSelect messages.
     class SnapReport : MonoBehaviour
     {

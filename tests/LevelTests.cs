@@ -301,6 +301,18 @@ public class LevelTests : GameTest
         Assert.Equal(armed ? LocalizableText.getLocalTextAt("exit_ready") : "", exit.GetComponentInChildren<TextMesh>().text ?? "");
     }
 
+    // The HUD lists the leader's powers, also when the party comes in before the list's first frame.
+    [Fact]
+    public void ThePowerListShowsAPartyThatCameInBeforeItsFirstFrame()
+    {
+        GameObject list = Prefabs.PlayScene().transform.Find("Power List").gameObject;
+        var leader = new GameObject("Leader", typeof(BuffList));
+        leader.GetComponent<BuffList>().AddBuff(new BuffBase { DisplayText = "LVL 1" });
+        list.GetComponent<PowerListHandler>().AddSource(leader);
+        Host.RunFrame();
+        Assert.Contains(list.GetComponentsInChildren<Text>(), t => t.text == "LVL 1");
+    }
+
     // A rescue capsule touched opens the power-up screen with three different choices, none an alien in the party or
     // locked; choosing one (here a stat) applies it to the leader, lists it in the HUD, and the game goes on.
     [Fact]

@@ -342,6 +342,19 @@ public class MenuTests : GameTest
         Assert.True(alien.GetComponent<CharControl>().enabled);
     }
 
+    // A word as long as a line (a web address) takes a line of its own.
+    [Fact]
+    public void ADialogWordAsLongAsALineTakesALineOfItsOwn()
+    {
+        Prefabs.RegisterDialog();
+        GameScene();
+        Host.RunFrame();
+        string address = "https://play.google.com/store/apps/details";
+        DialogBoxHandler dialog = DialogManager.Instance.CreateDialog(GameObject.Find("CanvasUI"), "UI/Dialog/alienguy_ex1", "Visit " + address + " now");
+        Host.RunFrame();
+        Assert.Equal(" Visit\n " + address + "\n now", dialog.transform.Find("Box").Find("Text").GetComponent<Text>().text);
+    }
+
     // A GAF clip of frames at 30 fps, with the sounds of its frames (PopupMovieSounds).
     static GameObject Clip(string name, uint frames, params MovieSounds[] sounds)
     {
@@ -461,6 +474,24 @@ public class MenuTests : GameTest
         GameObject notif = At("CanvasTransition/PopupNotif(Clone)");
         Assert.Equal("Permission Denied", notif.transform.Find("Image").Find("Title").GetComponent<Text>().text);
         Assert.DoesNotContain(Host.AndroidCalls, c => c.method == "startActivity");
+    }
+
+    // The user takes a while to grant the permission: the share goes out then, with no refusal shown.
+    [Fact]
+    public void AStoragePermissionGrantedAfterAWhileShares()
+    {
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        UniAndroidPermission.Refused = UniAndroidPermission.Waits = true;
+        Common(GameManager.GAME_SCENE);
+        var share = new GameObject("GameOverPopup", typeof(ShareScreenHandler));
+        Host.RunFrame();
+
+        share.GetComponent<ShareScreenHandler>().OnShare();
+        Host.RunSeconds(2f);
+        UniAndroidPermission.Answer(true);
+        Host.RunFrame();
+        Assert.Null(GameObject.Find("PopupNotif(Clone)"));
+        Assert.Equal("startActivity", Host.AndroidCalls.Last().method);
     }
 
     [Fact]

@@ -321,13 +321,14 @@ public class MovementTests : GameTest
     }
 
     // Switching makes the next alien (up) or the last one (down) the leader; the old leader joins the chain behind it, and
-    // the camera and the power list follow the new leader. The same press (or a held key) does not swap again at once.
+    // the camera and the power list follow the new leader. The same press does not swap again at once; a held key swaps once.
     [Theory]
     [InlineData("mouse button 2", 1)]
     [InlineData("swipe down", 1)]
     [InlineData("swipe up", 0)]
     [InlineData("pad switch up", 0)]
     [InlineData("key s", 1)]
+    [InlineData("key s held", 1)]
     public void SwitchingHandsTheLeadAlongTheChain(string input, int newLeader)
     {
         bool buttons = input.StartsWith("pad") || input.StartsWith("key");
@@ -340,7 +341,7 @@ public class MovementTests : GameTest
 
         if (input == "mouse button 2") { Host.SetMouseButton(2, true); Host.RunFrame(); Host.SetMouseButton(2, false); }
         else if (input == "pad switch up") pad.DoSwitchUp();
-        else if (input == "key s") { Host.SetKey("s", true); Host.RunFrames(3); Host.SetKey("s", false); }
+        else if (input.StartsWith("key s")) { Host.SetKey("s", true); Host.RunFrames(input == "key s" ? 3 : 30); Host.SetKey("s", false); }
         else
         {
             Host.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(400f, 300f) });

@@ -378,7 +378,8 @@ public static class Prefabs
         return box;
     }
 
-    // The gameplay scene's standing objects: Main Camera (CameraTarget), AudioManager, GameStage, CanvasUI with its Power List.
+    // The gameplay scene's standing objects: Main Camera (CameraTarget), AudioManager, GameStage, CanvasUI with its Power List
+    // and the list's icon prefab (inactive: {Icon, Ammo/Text}).
     public static GameObject PlayScene()
     {
         GameManager.Instance.GameStarted = true;
@@ -388,6 +389,11 @@ public static class Prefabs
         var canvas = new GameObject("CanvasUI");
         GameObject powerList = Node(canvas, "Power List", typeof(PowerListHandler));
         Node(powerList, "Text");
+        var icon = new GameObject("PowerIcon", typeof(RectTransform));
+        Node(icon, "Icon", typeof(UnityEngine.UI.Image));
+        Node(icon, "Ammo/Text", typeof(UnityEngine.UI.Text));
+        icon.SetActive(false);
+        powerList.GetComponent<PowerListHandler>().Prefab = icon;
         return canvas;
     }
 }

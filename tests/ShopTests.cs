@@ -121,6 +121,8 @@ public class ShopTests : GameTest
         Assert.Equal(1250, SaveManager.Instance.GetAlienPrice());
         Assert.True(Shown("Character Scroller/PlayButton"));
         Assert.Null(At(Portrait + "1/?"));
+        Transform next = At(Portrait + "2");   // still locked, under one "?"
+        Assert.Single(Enumerable.Range(0, next.childCount), i => next.GetChild(i).name == "?");
     }
 
     [Fact]

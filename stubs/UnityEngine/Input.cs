@@ -23,6 +23,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return Host._frameKeys.Contains(key) && !Host._lastKeys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !Host._frameKeys.Contains(key) && Host._lastKeys.Contains(key); }
         public static bool GetKey(string name) { return GetKey(KeyNamed(name)); }
+        public static bool GetKeyDown(string name) { return GetKeyDown(KeyNamed(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(KeyNamed(name)); }
 
         public static bool GetMouseButton(int button) { return Host._frameButtons.Contains(button); }

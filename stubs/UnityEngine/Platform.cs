@@ -48,7 +48,7 @@ namespace UnityEngine
             Application.Reset();
             AudioListener.volume = 1f;
             AndroidCalls.Clear();
-            UniAndroidPermission.Refused = false;
+            UniAndroidPermission.Refused = UniAndroidPermission.Waits = false;
         }
     }
 

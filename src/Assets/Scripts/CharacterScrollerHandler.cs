@@ -72,6 +72,7 @@ public class CharacterScrollerHandler : MonoBehaviour
 			else
 			{
 				GOMacros.SetScale(i, 0f, 0f, 0f);
+				if (i.transform.parent.Find("?")) continue;
 
 				GameObject q = new GameObject();
 				q.transform.SetParent(i.transform.parent);

@@ -29,6 +29,7 @@ public class ProgressDotsHandler : MonoBehaviour
 
 	private void initDots()
 	{
+		_dots.Clear();
 		_dots.Add(gameObject.transform.Find("Ehdi").gameObject);
 		_dots.Add(gameObject.transform.Find("Matta").gameObject);
 		_dots.Add(gameObject.transform.Find("Queen").gameObject);
@@ -39,7 +40,7 @@ public class ProgressDotsHandler : MonoBehaviour
 		foreach(GameObject go in _dots)
 		{
 			go.GetComponent<Image>().color = Color.clear;
-			go.AddComponent<UIHover>();
+			if (!go.GetComponent<UIHover>()) go.AddComponent<UIHover>();
 			
 			LeanTween.cancel(go);
 		}

@@ -47,6 +47,6 @@ public class ShopButtonHandler : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		gameObject.GetComponent<Button>().onClick.RemoveListener(() => clickListener());
+		gameObject.GetComponent<Button>().onClick.RemoveListener(clickListener);
 	}
 }

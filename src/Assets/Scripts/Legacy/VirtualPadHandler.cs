@@ -49,8 +49,8 @@ public class VirtualPadHandler : MonoBehaviour
         // http://docs.unity3d.com/ScriptReference/KeyCode.html
         bool KEYLeft = Input.GetKey("a") || Input.GetKey(KeyCode.LeftArrow);
         bool KEYRight = Input.GetKey("d") || Input.GetKey(KeyCode.RightArrow);
-        bool KEYUp = Input.GetKey("w") || Input.GetKey(KeyCode.UpArrow); 
-        bool KEYDown= Input.GetKey("s") || Input.GetKey(KeyCode.DownArrow);
+        bool KEYUp = Input.GetKeyDown("w") || Input.GetKeyDown(KeyCode.UpArrow); 
+        bool KEYDown= Input.GetKeyDown("s") || Input.GetKeyDown(KeyCode.DownArrow);
         
         
         if (KEYLeft)
@@ -209,7 +209,7 @@ public class VirtualPadHandler : MonoBehaviour
     public void DoSwitchUp()
     {
         findAlien();
-        FirstAlien.GetComponent<CharControl>().cloneSwap(true);
+        if (FirstAlien) FirstAlien.GetComponent<CharControl>().cloneSwap(true);
         // Update the first alien since the player changed
         findAlien();
     }
@@ -217,7 +217,7 @@ public class VirtualPadHandler : MonoBehaviour
     public void DoSwitchDown()
     {
         findAlien();
-        FirstAlien.GetComponent<CharControl>().cloneSwap(false);
+        if (FirstAlien) FirstAlien.GetComponent<CharControl>().cloneSwap(false);
         // Update the first alien since the player changed
         findAlien();
     }

@@ -12,7 +12,6 @@ public class PowerListHandler : MonoBehaviour
 
     void Start()
     {
-        Source = null;
         _list = gameObject.transform.Find("Text").gameObject;
         _icons = new List<GameObject>();
     }

@@ -176,17 +176,17 @@ public class PowerUpScreenHandler : MonoBehaviour
 
         var e1 = new EventTrigger.Entry();
         e1.eventID = EventTriggerType.PointerClick;
-        e1.callback.AddListener((eventData) => { selectPower(randBase1); ClosePopUp(); });
+        e1.callback.AddListener((eventData) => { if (_didTake) return; selectPower(randBase1); ClosePopUp(); });
         et1.triggers.Add(e1);
 
         var e2 = new EventTrigger.Entry();
         e2.eventID = EventTriggerType.PointerClick;
-        e2.callback.AddListener((eventData) => { selectPower(randBase2); ClosePopUp(); });
+        e2.callback.AddListener((eventData) => { if (_didTake) return; selectPower(randBase2); ClosePopUp(); });
         et2.triggers.Add(e2);
 
         var e3 = new EventTrigger.Entry();
         e3.eventID = EventTriggerType.PointerClick;
-        e3.callback.AddListener((eventData) => { selectPower(randBase3); ClosePopUp(); });
+        e3.callback.AddListener((eventData) => { if (_didTake) return; selectPower(randBase3); ClosePopUp(); });
         et3.triggers.Add(e3);
     }
 

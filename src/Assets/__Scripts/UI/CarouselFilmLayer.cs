@@ -146,6 +146,7 @@ public class CarouselFilmLayer : MonoBehaviour {
     resetContentPos();
     RectTransform[] t = _contentLayer.GetComponentsInChildren<RectTransform>();
     _itemSize = 0;
+    _items.Clear();
     // Goes through every rectTransform inside the contentlayer in order to draw the children into a horizontal/vertical layout.
     foreach(RectTransform x in t) {
       if(x == _contentLayer || x.parent != _contentLayer.transform) {continue;}
@@ -299,7 +300,7 @@ public class CarouselFilmLayer : MonoBehaviour {
     else {
       difference = _contentEndPos.y - _contentStartPos.y;
     }
-    if(difference >= 10) {
+    if(Mathf.Abs(difference) >= 10) {
       setButtonsEnabled(false);
     }
   }

@@ -156,6 +156,7 @@ public class ScrollFilmLayer : MonoBehaviour {
     //Reset and get list of items
     RectTransform[] t = _contentLayer.GetComponentsInChildren<RectTransform>();
     _itemSize = 0;
+    _items.Clear();
     // Goes through every rectTransform inside the contentlayer in order to draw the children into a horizontal/vertical layout.
     foreach(RectTransform x in t) {
       if(x == _contentLayer || x.parent != _contentLayer.transform) {continue;}
@@ -280,12 +281,14 @@ public class ScrollFilmLayer : MonoBehaviour {
         float pageSize = _viewTransform.rect.width / PageSize;
         contentPos.x = _currentIndex * pageSize;
         //Divides by the scrollable width to give us a normalized position.
-        _snapTarget.x = contentPos.x / (_contentTransform.rect.width - _viewTransform.rect.width);
+        float scrollWidth = _contentTransform.rect.width - _viewTransform.rect.width;
+        _snapTarget.x = scrollWidth == 0 ? 0 : contentPos.x / scrollWidth;
       } else {
         _snapV = true;
         float pageSize = _viewTransform.rect.height / PageSize;
         contentPos.y = _currentIndex * pageSize;
-        _snapTarget.y = contentPos.y / (_contentTransform.rect.height - _viewTransform.rect.height);
+        float scrollHeight = _contentTransform.rect.height - _viewTransform.rect.height;
+        _snapTarget.y = scrollHeight == 0 ? 0 : contentPos.y / scrollHeight;
         _snapTarget.y = 1f - _snapTarget.y;
       }
 
@@ -322,7 +325,7 @@ public class ScrollFilmLayer : MonoBehaviour {
     else {
       difference = _contentEndPos.y - _contentStartPos.y;
     }
-    if(difference >= Threshold) {
+    if(Mathf.Abs(difference) >= Threshold) {
       setButtonsEnabled(false);
     }
   }

@@ -34,6 +34,7 @@ public class ShareScreenHandler : MonoBehaviour
 		screenTexture.Apply();
 
         byte[] dataToSave = screenTexture.EncodeToPNG();
+		Destroy(screenTexture);
 
 		// Saves in the persistent data path
 		_filePath = Path.Combine(Application.persistentDataPath,"lastScreenshot.png");
@@ -54,20 +55,15 @@ public class ShareScreenHandler : MonoBehaviour
 			Debug.Log("PERMISSION SUCCESS ALWAYS");
 		} else {
             UniAndroidPermission.RequestPremission (AndroidPermission.WRITE_EXTERNAL_STORAGE,new System.Action(()=>{
+				doAndroidShare();
+				Debug.Log("PERMISSION SUCCESS");
             }),new System.Action(()=>{
+				GameObject e = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"),Vector3.zero,new Quaternion());
+				e.transform.SetParent(GameObject.Find("CanvasTransition").transform,false);
+				e.GetComponent<PopupConfirmHandler>().SetText("Permission Denied","The game needs access to external storage to create a screenshot.");
+				e.GetComponent<PopupConfirmHandler>().SetCallBacks(null,null);
+				Debug.Log("PERMISSION DENIED");
             }));
-			LeanTween.delayedCall(gameObject,0.66f,new System.Action(()=> {
-				if(UniAndroidPermission.IsPermitted (AndroidPermission.WRITE_EXTERNAL_STORAGE)) {
-					doAndroidShare();
-					Debug.Log("PERMISSION SUCCESS");
-				} else {
-					GameObject e = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"),Vector3.zero,new Quaternion());
-					e.transform.SetParent(GameObject.Find("CanvasTransition").transform,false);
-					e.GetComponent<PopupConfirmHandler>().SetText("Permission Denied","The game needs access to external storage to create a screenshot.");
-					e.GetComponent<PopupConfirmHandler>().SetCallBacks(null,null);
-					Debug.Log("PERMISSION DENIED");
-				}
-			}));
 		}
 	} 
 

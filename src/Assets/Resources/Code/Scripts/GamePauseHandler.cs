@@ -53,7 +53,7 @@ public class GamePauseHandler : MonoBehaviour
 	}
 
 	public void WillWatchAd(bool b){
-		_watchingAd = true;
+		_watchingAd = b;
 	}
 	public void PauseGameTime(bool pause){
 		if(pause && !_paused){
@@ -86,7 +86,7 @@ public class GamePauseHandler : MonoBehaviour
 
 				//pause all the particles
 				ParticleSystem particle = o.GetComponent<ParticleSystem>();
-				if(particle != null){
+				if(particle != null && particle.isPlaying){
 					_pausedParticles.Add(particle);
 					particle.Pause(true);
 				}

@@ -38,7 +38,7 @@ public class JoyPadTracking : MonoBehaviour {
 		_percPos.x = CurrentPos.x / Screen.width * _rect.rect.width;
 		_percPos.y = CurrentPos.y / Screen.height * _rect.rect.height;
 
-		_dist = Vector2.Distance(StartPos,CurrentPos);
+		_dist = Vector2.Distance(_startRect.anchoredPosition,_percPos);
 		if(_dist >= 40){
 			_angle = Mathf.Atan2 (_percPos.y-_startRect.anchoredPosition.y, _percPos.x-_startRect.anchoredPosition.x);
 			_percPos.x = _startRect.anchoredPosition.x + Mathf.Cos (_angle) * 40;

@@ -62,7 +62,7 @@ public class DialogBoxHandler : MonoBehaviour
         {
             currentString = "";
 
-            while (words.Count > 0 && currentString.Length + words[0].Length < charLimit)
+            while (words.Count > 0 && (currentString.Length == 0 || currentString.Length + words[0].Length < charLimit))
             {
                 currentString += " " + words[0];
                 words.RemoveAt(0);
