@@ -81,7 +81,9 @@ public class CombatTests : GameTest
         Assert.NotNull(soldier.GetComponent<FlashSprite>());
         Assert.Equal("Sprites-Fill", soldier.GetComponent<SpriteRenderer>().material.name);
 
-        Host.RunSeconds(1.1f);   // a second: the shield regenerates first
+        Host.RunSeconds(0.33f);  // half of the hit's 0.66 s: the tint is half faded
+        Assert.Equal(0.47f, soldier.GetComponent<SpriteRenderer>().material.GetColor("_Tint").a, 2);
+        Host.RunSeconds(0.77f);  // a second: the shield regenerates first
         Assert.Equal(2, soldier.GetShield());
         Assert.Equal(16, soldier.GetHealth());
         Assert.Null(soldier.GetComponent<FlashSprite>());
@@ -94,6 +96,23 @@ public class CombatTests : GameTest
         Assert.Equal(19, soldier.GetHealth());
         Assert.Equal("5", bar.Find("SH").GetComponent<TextMesh>().text);
         Assert.True(bar.Find("SH").gameObject.activeSelf);
+    }
+
+    // A buff's regeneration (2 health and 3 shield a second) adds up over the frames.
+    [Fact]
+    public void BuffRegenerationAddsUpOverTheFrames()
+    {
+        Stage();
+        Entity soldier = Unit("Enemy", 0f, 20, 10);
+        Host.RunFrame();
+        soldier.TakeDamage(15, null, null);
+        var buff = new BuffBase();
+        buff.AddHealth(2f);
+        buff.AddShield(3f);
+        buff.Apply(soldier.gameObject, soldier.gameObject, 5f);
+        Host.RunSeconds(2.1f);
+        Assert.Equal(19, soldier.GetHealth());
+        Assert.Equal(6, soldier.GetShield());
     }
 
     [Theory]
@@ -188,6 +207,21 @@ public class CombatTests : GameTest
         Assert.Equal(40, soldier.GetHealth());
     }
 
+    // A weapon on an alien that already holds a CooldownBar shows its ammo on that bar.
+    [Fact]
+    public void WeaponTakesTheCooldownBarTheAlienAlreadyHolds()
+    {
+        Stage();
+        Entity soldier = Unit("Enemy", 2f, 100);
+        ShotgunShoot gun = Lucy();
+        var bar = (GameObject)Object.Instantiate(Resources.Load("Sprites/Lifebar/Lifebar"));
+        bar.name = "CooldownBar";
+        bar.transform.SetParent(gun.transform);
+        Host.RunSeconds(0.3f);
+        Assert.Equal(85, soldier.GetHealth());
+        Assert.Equal(2, Children(bar.transform.Find("Ammo")).Count(pip => pip.gameObject.activeSelf));
+    }
+
     [Theory]
     [InlineData(4f, false, false, false)]    // out of range
     [InlineData(-2f, false, false, false)]   // behind, outside the arc
@@ -237,6 +271,21 @@ public class CombatTests : GameTest
         soldier.transform.position = new Vector3(2f, 0.6f, 0f);   // the soldier steps up out of its line
         Host.RunSeconds(0.4f);
         Assert.Equal(health, soldier.GetHealth());
+    }
+
+    // A bullet flying up turns its sprite's up SpriteAngle degrees off its way: at 0 along it, at -90 the sprite's right.
+    [Theory]
+    [InlineData(0f, 0f)]
+    [InlineData(-90f, 90f)]
+    public void BulletTurnsItsSpriteToItsWay(float spriteAngle, float z)
+    {
+        Stage();
+        var shot = (GameObject)Object.Instantiate(Resources.Load("Bullet"), Vector3.zero, Quaternion.identity);
+        shot.GetComponent<Bullet>().SpriteAngle = spriteAngle;
+        shot.GetComponent<Bullet>().TimeOut = 1f;
+        shot.GetComponent<CollisionControl2D>().setVelocityY(4f);
+        Host.RunFrames(3);
+        Assert.Equal(z, shot.transform.eulerAngles.z, 1);
     }
 
     [Fact]

@@ -252,19 +252,26 @@ public class MovementTests : GameTest
         Assert.Equal(0f, Body(alien).GetVelocity().x, 1);
     }
 
+    // A MovingPlatform (ObstacleMove) at x that goes dx along after 1 s, in 1 s, and rests there 5 s.
+    static GameObject Lift(float x, float dx)
+    {
+        GameObject lift = Box("Lift", "Obstacles", x, 0.25f, 3f, 0.5f);
+        lift.tag = "MovingPlatform";
+        lift.transform.SetParent(new GameObject("Platforms").transform);
+        ObstacleMove move = lift.AddComponent<ObstacleMove>();
+        move.EndPoint = new Vector3(dx, 0f, 0f);
+        move.Delay = 1f;
+        move.Period = 1f;
+        move.RestTime = 5f;
+        return lift;
+    }
+
     // A MovingPlatform (ObstacleMove) under the alien carries it along.
     [Fact]
     public void MovingPlatformCarriesTheAlienStandingOnIt()
     {
         GameObject alien = Room();
-        GameObject lift = Box("Lift", "Obstacles", 0f, 0.25f, 3f, 0.5f);
-        lift.tag = "MovingPlatform";
-        lift.transform.SetParent(new GameObject("Platforms").transform);
-        ObstacleMove move = lift.AddComponent<ObstacleMove>();
-        move.EndPoint = new Vector3(4f, 0f, 0f);
-        move.Delay = 1f;
-        move.Period = 1f;
-        move.RestTime = 5f;
+        GameObject lift = Lift(0f, 4f);
         Host.RunSeconds(1f);
         Assert.Equal(1f, alien.transform.position.y, 2);
 
@@ -272,6 +279,43 @@ public class MovementTests : GameTest
         Assert.Equal(4f, lift.transform.position.x, 2);
         Assert.Equal(4f, alien.transform.position.x, 1);
         Assert.Equal(1f, alien.transform.position.y, 1);
+    }
+
+    // ... and a body whose mask holds its own layer: a crate on the Obstacles layer.
+    [Fact]
+    public void MovingPlatformCarriesACrateOnTheObstaclesLayer()
+    {
+        Room();
+        GameObject lift = Lift(-3f, -3f);
+        GameObject crate = Body("Crate", -3f, 1f);
+        crate.layer = LayerMask.NameToLayer("Obstacles");
+        Host.RunSeconds(2.5f);
+        Assert.Equal(-6f, lift.transform.position.x, 2);
+        Assert.Equal(-6f, crate.transform.position.x, 1);
+        Assert.Equal(lift.transform.position.y + 0.5f, crate.transform.position.y, 2);
+    }
+
+    class WallProbe : MonoBehaviour
+    {
+        public int WallJumps;
+        void CCWallJump() { WallJumps++; }
+    }
+
+    // CCWallJump goes to a body that meets a wall in the air, not to one pushing into it on the floor.
+    [Fact]
+    public void WallJumpMessageOnlyInTheAir()
+    {
+        Room();
+        GameObject ball = Body("Ball", 6f, 0.25f);
+        WallProbe probe = ball.AddComponent<WallProbe>();
+        ball.GetComponent<CollisionControl2D>().setVelocityX(10f);
+        Host.RunSeconds(0.5f);
+        Assert.Equal(7.75f, ball.transform.position.x, 2);
+        Assert.Equal(0, probe.WallJumps);
+
+        ball.transform.position = new Vector3(7.75f, 5f, 0f);
+        Host.RunSeconds(0.2f);
+        Assert.True(probe.WallJumps > 0);
     }
 
     // A body with bounce 0.5 comes off a wall at half its speed; one that does not update off camera sleeps more than

@@ -165,6 +165,27 @@ public class WeaponTests : GameTest
         Assert.True(shot.GetComponent<CollisionControl2D>().GetVelocity().x > 0f);
     }
 
+    // Lucy's blasts at the soldier deflect each enemy bullet they meet on their way, the second as the first.
+    [Fact]
+    public void ShotgunDeflectsEachEnemyBulletItsBlastsMeet()
+    {
+        Stage();
+        Entity soldier = Enemy(2.5f, 100);
+        ShootBase gun = Alien(3, typeof(ShotgunShoot));
+        gun.gameObject.AddComponent<InterceptorBuff>();
+        Host.RunFrame();
+        var shots = new[] { 1.2f, 1.8f }.Select(x => ((GameObject)Object.Instantiate(Resources.Load("Bullet"), new Vector3(x, 0.5f, 0f), Quaternion.identity)).GetComponent<Bullet>()).ToArray();
+        foreach (Bullet shot in shots)
+        {
+            shot.transform.SetParent(GameObject.Find("GameStage").transform);
+            shot.Source = soldier.gameObject;
+            shot.TimeOut = 5f;
+        }
+
+        Host.RunSeconds(1.5f);
+        Assert.All(shots, shot => Assert.Same(gun.gameObject, shot.Source));
+    }
+
     // The sniper's round (5 HP) goes through the first unit into the one behind; the rifle's (1 HP) stops in the first.
     [Theory]
     [InlineData(4, typeof(SniperShoot), 8)]

@@ -27,6 +27,8 @@ public class Entity : MonoBehaviour, IPreloadable
     private int _curShieldMasked;
     private float _curTime;
     private float _regenTime;
+    private float _regenHealth;
+    private float _regenShield;
 
     private GameObject _lifebar;
 	private CameraTarget _camTarget;
@@ -308,8 +310,10 @@ public class Entity : MonoBehaviour, IPreloadable
         {
             float h = _buffList.TotalHealth();
             float s = _buffList.TotalShield();
-            h *= Time.deltaTime;
-            s *= Time.deltaTime;
+            h = h * Time.deltaTime + _regenHealth;
+            s = s * Time.deltaTime + _regenShield;
+            _regenHealth = h - (int)h;
+            _regenShield = s - (int)s;
             SetHealth((int)Mathf.Min(GetHealth()+h, GetMaxHealth()));
             SetShield((int)Mathf.Min(GetShield()+s, GetMaxShield()));
         }

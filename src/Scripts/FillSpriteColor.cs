@@ -48,13 +48,14 @@ public class FillSpriteColor : MonoBehaviour
         if (_current < _duration)
         {
             _current += Time.deltaTime;
-            _progress = 1f - (_current / _duration);
+            _progress = 1f - Mathf.Min(1f, _current / _duration);
 
-            _color.r *= _progress;
-            _color.g *= _progress;
-            _color.b *= _progress;
-            _color.a *= _progress;
-			_renderer.material.SetColor("_Tint", _color);
+            Color tint = _color;
+            tint.r *= _progress;
+            tint.g *= _progress;
+            tint.b *= _progress;
+            tint.a *= _progress;
+			_renderer.material.SetColor("_Tint", tint);
         }
 
         if(_started && _current >= _duration)

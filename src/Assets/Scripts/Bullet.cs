@@ -142,7 +142,7 @@ public class Bullet : MonoBehaviour
         }
         if (velocity.x != 0 || velocity.y != 0)
         {
-            transform.rotation = Quaternion.Euler(0, 0, angle * Mathf.Rad2Deg + 90 + SpriteAngle);
+            transform.rotation = Quaternion.Euler(0, 0, angle * Mathf.Rad2Deg - 90 - SpriteAngle);
         }
     }
 

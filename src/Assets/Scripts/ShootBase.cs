@@ -134,6 +134,11 @@ public class ShootBase : MonoBehaviour, IPreloadable
             _cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
             initCooldownBar();
         }
+        else
+        {
+            _cooldownBar = gameObject.transform.Find("CooldownBar").gameObject;
+            _cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
+        }
 
         bool isPlayerShoot = gameObject.tag == "Player";
         if (isPlayerShoot)
@@ -356,9 +361,9 @@ public class ShootBase : MonoBehaviour, IPreloadable
                     // when the target is chosen during cooldown
                    _currentRate = TotalFireRate();
                 }
-                addReticle();
             }
         }
+        addReticle();
     }
 
     private void checkRange()
@@ -757,6 +762,10 @@ public class ShootBase : MonoBehaviour, IPreloadable
             cc.setVelocityX(fx * Mathf.Sign(Mathf.Cos(angle)));
             LeanTween.delayedCall(dur, () =>
             {
+                if (target == null)
+                {
+                    return;
+                }
                 if (target.GetComponent<EnemyAIBase>())
                 {
                     target.GetComponent<EnemyAIBase>().AfterKnockback();

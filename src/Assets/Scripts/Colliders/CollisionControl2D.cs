@@ -35,6 +35,7 @@ public class CollisionControl2D : MonoBehaviour
     private bool                _didBounceX;
 
     private bool                _onPlatformVertical;
+    private bool                _wasBelow;
     private bool                _noLag;
 
     private float               _delta;
@@ -449,7 +450,7 @@ public class CollisionControl2D : MonoBehaviour
     {
         this._didAddJump = false;
 
-        if (!FrameCollisions.below)
+        if (!_wasBelow)
         {
             gameObject.SendMessage("CCWallJump", 
                                    null, SendMessageOptions.DontRequireReceiver);
@@ -535,10 +536,12 @@ public class CollisionControl2D : MonoBehaviour
         {
             Vector2 rayOffset = _raycastOrigins.botLeft;
             rayOffset        += Vector2.right * (_vRaySpacing * i);
+            _boxCollider.enabled = false;
             RaycastHit2D hit2 = Physics2D.Raycast(rayOffset, 
                                         Vector2.up * -1.0f, 
                                         1.0f, // the ray skin length
                                         (int)CollisionMask);
+            _boxCollider.enabled = true;
 
             RaycastHit2D hit = hit2;
 
@@ -562,6 +565,7 @@ public class CollisionControl2D : MonoBehaviour
     void Move (Vector3 velocity)
     {
         UpdateRaycastOrigins();
+        _wasBelow = FrameCollisions.below;
         FrameCollisions.Reset();
         _didBounceY = false;
         _didBounceX = false;

@@ -8,7 +8,8 @@ public class GalakZExp : MonoBehaviour {
 
     private void Awake()
     {
-        for (int i = 0; i < Random.Range(MinTrail, MaxTrail); ++i)
+        int trails = Random.Range(MinTrail, MaxTrail);
+        for (int i = 0; i < trails; ++i)
         {
             GameObject trail = GameObject.Instantiate(_trailPrefab);
             trail.transform.SetParent(this.gameObject.transform);

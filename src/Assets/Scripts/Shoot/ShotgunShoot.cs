@@ -296,7 +296,7 @@ public class ShotgunShoot : ShootBase
 
     void deflectBullet(GameObject target)
     {
-        _deflected.Add(_currentTarget);
+        _deflected.Add(target);
 
         Bullet _enemy = target.GetComponent<Bullet>();
 
@@ -329,7 +329,7 @@ public class ShotgunShoot : ShootBase
 
     public override void OnBulletHit(Bullet bullet, GameObject target)
     {
-        if (!_deflected.Contains(_currentTarget))
+        if (!_deflected.Contains(target))
             deflectBullet(target);
     }
 

@@ -508,7 +508,7 @@ public partial class CharControl : MonoBehaviour, IPreloadable
 		{
 			_nextWallJump = true;
 			animateSpriteFlip();
-			cloneFlip();
+			StartCoroutine(cloneFlip());
 			cloneWallJump();
 		}
 	}

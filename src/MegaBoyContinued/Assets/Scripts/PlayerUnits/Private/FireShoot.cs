@@ -159,15 +159,16 @@ public class FireShoot : ShootBase
     {
         Collider2D[] hits = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), 2f, TargetFunctions.getTargetMask(gameObject));
         GameObject partOb = null;
+        int damage = bullet.Damage;
         if (SaveManager.Instance.GetUpgradeForUnit(10, 1) > 0)
         {
-            bullet.Damage += 3;
+            damage += 3;
         }
         foreach (Collider2D col in hits)
         {
             if (col.GetComponent<Entity>() != null)
             {
-                col.GetComponent<Entity>().TakeDamage(bullet.Damage, bullet, this.gameObject);
+                col.GetComponent<Entity>().TakeDamage(damage, bullet, this.gameObject);
                 GameObject ob = Instantiate(_particleHit, gameObject.transform.position, gameObject.transform.rotation) as GameObject;
                 ob.transform.SetParent(col.transform);
                 ob.transform.localPosition = (Vector3)TargetFunctions.getSpriteOffset(col.gameObject);
