@@ -215,7 +215,7 @@ public class RoomManager : MonoBehaviour {
 			v = RoomList [i].GetComponent<RoomBehaviour> ().MakeObjectiveLoc (3f);
 			j++;
 		} while(v == Vector3.zero && j < 5);
-		if (j < 5)
+		if (v != Vector3.zero)
 		RoomList [i].GetComponent<RoomBehaviour> ().SpawnRescue (v);
 	}
 	private void makeExit () {

@@ -274,13 +274,14 @@ public class BossTests : GameTest
         Assert.Equal(0.8f, bossLife.transform.Find("Window").Find("HP").localScale.x, 3);
 
         Hit(boss, 6, player);                      // 18/30: teleports between platforms, the SMG again
-        Hit(boss, 8, player);                      // 10/30: runs, the missiles 2 s later
+        Hit(boss, 8, player);                      // 10/30: runs, the missiles 2 s later, the SMG stays off
         Assert.Equal(4, phases.Phase);
         Assert.True(ai.WillPlatform && ai.WillRun);
         Host.RunSeconds(2f);
         health = player.GetHealth();
         Host.RunSeconds(4f);
         Assert.True(player.GetHealth() < health);
+        Assert.False((bool)typeof(XMaleBossSMG).GetField("_isActive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(boss.GetComponent<XMaleBossSMG>()));
 
         AssertDeathDrops(boss, player);
     }

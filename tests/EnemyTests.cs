@@ -195,6 +195,21 @@ public class EnemyTests : GameTest
         Assert.True(Velocity(civilian).y > 0f);
     }
 
+    // A civilian stopped for the player on its right that finds an edge at its right foot jumps and runs away to the left.
+    [Fact]
+    public void CivilianAtAnEdgeRunsAwayFromThePlayer()
+    {
+        GameObject alien = Stage(7f);
+        Prefabs.RegisterEnemy("Sprites/Humans/Civilian2", 10, typeof(EnemyAIRunaway));
+        GameObject civilian = Spawn("Sprites/Humans/Civilian2", -4f);
+        Host.RunSeconds(0.2f);
+        alien.transform.position = civilian.transform.position + new Vector3(2f, 0f, 0f);
+        Host.RunSeconds(0.3f);
+        civilian.SendMessage("CCRightEdgeCheck");   // as CollisionControl2D sends it
+        Assert.True(Velocity(civilian).y > 0f);
+        Assert.Equal(-5f, Velocity(civilian).x, 2);
+    }
+
     // A hit knocks the chaser back and it walks on after 0.3 s; on its death it stops and its AI is off.
     [Fact]
     public void KnockbackThenWalksOnAndDeathStopsTheAI()
@@ -339,6 +354,21 @@ public class EnemyTests : GameTest
         Assert.True(RunUntil(() => Health(alien) < before, 4f));
         Assert.Equal(before - 15, Health(alien));
         Assert.Equal(26, Health(alarm));
+    }
+
+    // A still cone looks over its arc (20°) centred on where it faces (90°): its rays end from 80° to 100°.
+    [Fact]
+    public void VisionConeSpansItsArcAroundItsFacing()
+    {
+        Stage(null);
+        var eye = new GameObject("Eye", typeof(VisionMesh));
+        eye.GetComponent<VisionMesh>().StartAngle = 90f;
+        eye.GetComponent<VisionMesh>().Speed = 0f;
+        eye.transform.position = new Vector3(0f, 1f, 0f);
+        Host.RunFrames(2);
+        float[] angles = eye.transform.Find("Vision").GetComponent<MeshFilter>().mesh.vertices.Skip(1).Select(v => Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg).ToArray();
+        Assert.Equal(80f, angles.Min(), 1);
+        Assert.Equal(100f, angles.Max(), 1);
     }
 
     // The cone locks on the player inside it (OnVisionLocked) and the gun fires, not before, though the player was in the

@@ -72,6 +72,21 @@ public class LevelTests : GameTest
         Assert.Equal(rooms.EnemiesCurrent, waiting + teleported);
     }
 
+    // A room away from the origin opens the door that no other room lies beyond: with one past its right wall, its left.
+    [Fact]
+    public void ARoomOpensTheDoorNoOtherRoomLiesBeyond()
+    {
+        RoomManager rooms = Stage(1);
+        rooms.HorizontalRoomBias = 1f;
+        Prefabs.Box("Next", "Rooms", 60f, 0f, 16f, 8f).AddComponent<RoomBehaviour>();
+        RoomBehaviour room = new GameObject("ROOM_1").AddComponent<RoomBehaviour>();
+        room.Manager = rooms;
+        room.IsFirst = true;
+        room.create(new Vector2(40f, 0f), new Vector2(16f, 8f));
+        Assert.Equal(RoomBehaviour.WallLoc.LEFT, room.ExitLoc);
+        Assert.False(rooms.RegenFlag);
+    }
+
     // The boss room is the second to last: endless level 8 always the drone, boss rush the next boss in turn (level 2: the
     // hunter), a campaign boss level by its sector (3: the mech); other endless levels have none.
     [Theory]
@@ -92,7 +107,7 @@ public class LevelTests : GameTest
     // Traps come in by level: vertical spikes from 4, horizontal from 8, lasers from 12, saws from 16.
     [Theory]
     [InlineData(3, 1, new string[0])]
-    [InlineData(4, 2, new[] { "SpikeVertical" })]
+    [InlineData(4, 10, new[] { "SpikeVertical" })]
     [InlineData(8, 2, new[] { "SpikeVertical", "SpikeHorizontal" })]
     [InlineData(12, 1, new[] { "SpikeVertical", "SpikeHorizontal", "Laser" })]
     [InlineData(16, 1, new[] { "SpikeVertical", "SpikeHorizontal", "Laser", "Saw" })]
@@ -228,16 +243,21 @@ public class LevelTests : GameTest
         Assert.False(beam.activeSelf);
     }
 
-    // A crate (CoverPlayer) goes after its fifth hit; a destructible after its fourth drops CoinSpawnRate/2 coins and counts.
+    // A crate (CoverPlayer) goes after its fifth hit; a destructible after its fourth drops CoinSpawnRate/2 coins and counts,
+    // its first hit showing the damage sprite set on its prefab, with a fire.
     [Fact]
     public void HitsWearDownCoverAndDestructiblesWhichDropCoins()
     {
         Play();
+        var damaged = new Sprite("dest_0011", new Vector2(1f, 1f));
+        ((GameObject)Resources.Load("Destructible")).GetComponent<DestructibleLife>().Sprites.Add(damaged);
         GameObject crate = Spawn("Crate", new Vector3(5f, 0.5f, 0f));
         GameObject dest = Spawn("Destructible", new Vector3(-5f, 0.5f, 0f));
         dest.AddComponent<BoxCollider2D>();
         Host.RegisterAsset("DestructibleFire", new GameObject("DestructibleFire", typeof(ParticleSystem)));
         for (int i = 0; i < 4; i++) { crate.SendMessage("OnHit"); dest.SendMessage("OnHit"); }
+        Assert.Same(damaged, dest.GetComponent<SpriteRenderer>().sprite);
+        Assert.NotNull(dest.transform.Find("DestructibleFire(Clone)"));
         Host.RunSeconds(1f);
         Assert.True(crate != null);
         Assert.True(dest == null);

@@ -232,7 +232,7 @@ public static class Prefabs
 
     // What RoomManager.Generate instantiates (RoomBehaviour's Make* steps), over the stages' tile atlases Atlases/Stage<N>Tiles:
     // RoomBackground, RoomWall / RoomDoor / Crate (boxes on Obstacles / Cover with WallProperties), RoomShadow, Destructible,
-    // LightFlare, Civilian, the traps (Traps/Spike, Blade, LaserVariable with its Beam, each hurting by ObstacleDamage), the
+    // LightFlare, the teleport an enemy comes in by, Civilian, the traps (Traps/Spike, Blade, LaserVariable with its Beam, each hurting by ObstacleDamage), the
     // pregenerated rooms (PregenRooms/Traps/Platform1-7 and the five PregenRooms/<Boss>BossEndless, each holding a child named
     // after its prefab), the enemies and alarms (plain), the reactor, RescuedUnit, Entrance and ExitDoor (PickUpExit, Text).
     public static void RegisterLevel()
@@ -258,6 +258,7 @@ public static class Prefabs
         Host.RegisterAsset("RoomShadow", new GameObject("RoomShadow", typeof(SpriteRenderer)));
         Host.RegisterAsset("Destructible", new GameObject("Destructible", typeof(SpriteRenderer), typeof(DestructibleLife), typeof(CameraParallax)));
         Host.RegisterAsset("LightFlare", new GameObject("LightFlare", typeof(SpriteRenderer)));
+        Host.RegisterAsset("Particles/teleport/teleport_anim", new GameObject("teleport_anim", typeof(SpriteRenderer)));
         GameObject civilian = Box("Civilian", "Default", typeof(CollisionControl2D), typeof(AnimatorBase));
         Host.RegisterAsset("Civilian", civilian);
         civilian.AddComponent<PickUpCivilian>();

@@ -111,14 +111,18 @@ public class RunTests : GameTest
         Assert.False(Child("CanvasTransition", "LoadingFade").gameObject.activeSelf);
     }
 
-    [Fact]
-    public void TheExitLoadsTheNextLevelWithTheRunKept()
+    // Also on a stage without a transition canvas
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheExitLoadsTheNextLevelWithTheRunKept(bool transitionCanvas)
     {
         GameObject leader = Playing();
         GameManager.Instance.AddScore(30);
         GameObject exit = GameObject.Find("Exit");
         leader.transform.position = exit.transform.position;
         Host.RunFrames(2);
+        GameObject.Find("CanvasTransition").SetActive(transitionCanvas);
         Assert.True(exit.GetComponent<PickUpExit>().doExit());
 
         Host.RunSeconds(1.4f);

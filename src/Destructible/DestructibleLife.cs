@@ -15,7 +15,7 @@ public class DestructibleLife : MonoBehaviour {
 
     void Awake () 
     {
-        Sprites = new List<Sprite>();
+        if (Sprites == null) Sprites = new List<Sprite>();
         _coin = AssetManager.Instance.Load("Coins");
     }
     

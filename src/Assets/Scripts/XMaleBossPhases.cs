@@ -53,9 +53,9 @@ public class XMaleBossPhases : MonoBehaviour
             _guns.Activate(false);
             _movement.WillFollow = true;
             _movement.WillRun = false;
-            LeanTween.delayedCall(2f, () =>
+            LeanTween.delayedCall(gameObject, 2f, () =>
             {
-                _shots.Activate(true);
+                if (Phase == 2) _shots.Activate(true);
             });
         }
         if (Phase == 2 && _entity.GetPercHealth() <= 0.6f)
@@ -64,9 +64,9 @@ public class XMaleBossPhases : MonoBehaviour
             _forcefield.Activate(true);
             _movement.WillPlatform = true;
             _shots.Activate(false);
-            LeanTween.delayedCall(2f, () =>
+            LeanTween.delayedCall(gameObject, 2f, () =>
             {
-                _guns.Activate(true);
+                if (Phase == 3) _guns.Activate(true);
             });
         }
         if (Phase == 3 && _entity.GetPercHealth() <= 1.0f / 3.0f)
@@ -77,7 +77,7 @@ public class XMaleBossPhases : MonoBehaviour
             _movement.WillRun = true;
             _movement.WillFollow = false;
             _guns.Activate(false);
-            LeanTween.delayedCall(2f, () =>
+            LeanTween.delayedCall(gameObject, 2f, () =>
             {
                 _missiles.Activate(true);
             });

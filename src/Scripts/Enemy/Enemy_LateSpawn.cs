@@ -57,13 +57,15 @@ public class EnemyLateSpawn : MonoBehaviour
 			transform.gameObject.GetComponent<EnemyAIBase>().ResumeAfterFire();
 		}
 
-		Collider2D[] enemies = Physics2D.OverlapCircleAll(transform.gameObject.transform.position, 2f, 1 << LayerMask.NameToLayer("Players"));
-		foreach(Collider2D p in enemies) {
-			float a = GOMacros.getAngleTo(transform.gameObject, p.gameObject);
-			float sign = Mathf.Sign(Mathf.Cos(Mathf.Deg2Rad * a));
-			p.gameObject.GetComponent<CollisionControl2D>().setVelocityX(sign * 4);
-			p.gameObject.GetComponent<CollisionControl2D>().setVelocityY(6);
-			p.gameObject.GetComponent<CharControl>().AddKnockback(0.5f);
+		if(b) {
+			Collider2D[] enemies = Physics2D.OverlapCircleAll(transform.gameObject.transform.position, 2f, 1 << LayerMask.NameToLayer("Players"));
+			foreach(Collider2D p in enemies) {
+				float a = GOMacros.getAngleTo(transform.gameObject, p.gameObject);
+				float sign = Mathf.Sign(Mathf.Cos(Mathf.Deg2Rad * a));
+				p.gameObject.GetComponent<CollisionControl2D>().setVelocityX(sign * 4);
+				p.gameObject.GetComponent<CollisionControl2D>().setVelocityY(6);
+				p.gameObject.GetComponent<CharControl>().AddKnockback(0.5f);
+			}
 		}
 
 		GOMacros.SetVisible(transform.gameObject, b);
@@ -121,7 +123,7 @@ public class EnemyLateSpawn : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 
-		GameObject teleport = (GameObject) Instantiate(_spawnParticle, gameObject.transform.position, new Quaternion(0,0,0,0));
+		GameObject teleport = (GameObject) Instantiate(_spawnParticle, gameObject.transform.position, Quaternion.identity);
 		teleport.transform.SetParent(GameObject.Find("GameStage").transform);
 
 		EnemyAIBase ai = gameObject.GetComponent<EnemyAIBase>();

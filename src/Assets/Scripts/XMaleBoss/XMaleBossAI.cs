@@ -131,7 +131,7 @@ public class XMaleBossAI : EnemyAIBase {
 			}
 			_forcedJump = true;
 			_jumpCounter = 0;
-			Object.Instantiate(_spawnParticle, p + gameObject.transform.parent.position, new Quaternion());
+			Object.Instantiate(_spawnParticle, p + gameObject.transform.parent.position, Quaternion.identity);
 
 			LeanTween.moveLocal(gameObject, p, 0.016F);
 		}

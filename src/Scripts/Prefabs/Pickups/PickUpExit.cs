@@ -70,11 +70,11 @@ public class PickUpExit : PickUpBase {
 		{
 			GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(false);
 			GameObject.Find("CanvasTransition").transform.Find("LoadingFade").Find("Text").gameObject.SetActive(false);
-		}
 
-		GameObject clearBanner = GameObject.Find("CanvasTransition").transform.Find("Clear").gameObject;
-		clearBanner.SetActive(true);
-		clearBanner.SetScale(1, 0, 1);
+			GameObject clearBanner = GameObject.Find("CanvasTransition").transform.Find("Clear").gameObject;
+			clearBanner.SetActive(true);
+			clearBanner.SetScale(1, 0, 1);
+		}
 		
 		gameObject.GetComponent<Renderer>().sortingLayerName = "Characters";
 		gameObject.GetComponent<Renderer>().sortingOrder = -2;
@@ -98,7 +98,7 @@ public class PickUpExit : PickUpBase {
 		
 		yield return new WaitForEndOfFrame();
 		
-		if(GameObject.Find("CanvasTransition").transform.Find("Clear"))
+		if(GameObject.Find("CanvasTransition") && GameObject.Find("CanvasTransition").transform.Find("Clear"))
 		{
 			GameObject clear = GameObject.Find("CanvasTransition").transform.Find("Clear").gameObject;
 			LeanTween.scaleY(clear, 1.0f, 0.1f);
@@ -109,7 +109,7 @@ public class PickUpExit : PickUpBase {
 	{
 		yield return new WaitForSeconds(0.4f);
 		
-		if(GameObject.Find("CanvasTransition").transform.Find("Clear"))
+		if(GameObject.Find("CanvasTransition") && GameObject.Find("CanvasTransition").transform.Find("Clear"))
 		{
 			GameObject clear = GameObject.Find("CanvasTransition").transform.Find("Clear").gameObject;
 			LeanTween.scaleY(clear, 0.0f, 0.1f);

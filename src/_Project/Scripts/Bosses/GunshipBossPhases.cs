@@ -51,7 +51,7 @@ public class GunshipBossPhases : MonoBehaviour {
 				_guns.Activate(false);
 				
 				//PHASE START
-				LeanTween.delayedCall(3f, ()=>_missiles.Activate(true));
+				LeanTween.delayedCall(3f, ()=>{ if (Phase == 2) _missiles.Activate(true); });
 				Phase++;
 				_forcefield.Activate(true);
 			}
@@ -62,7 +62,7 @@ public class GunshipBossPhases : MonoBehaviour {
 			if (_entity.GetPercHealth() <= phaseChange) {
 				_movement.SetHighGround(true);
 				LeanTween.delayedCall(3f, ()=> {
-					_guns.Activate(true);
+					if (Phase == 3) _guns.Activate(true);
 					if (Phase == 3) {
 						summonSoldiers();
 						summonSoldiers();
@@ -75,7 +75,7 @@ public class GunshipBossPhases : MonoBehaviour {
 					}
 				});
 				LeanTween.delayedCall(24f, ()=> {
-					_movement.SetHighGround(false);
+					if (Phase == 3) _movement.SetHighGround(false);
 				});
 				_missiles.Activate(false);
 				
@@ -94,7 +94,8 @@ public class GunshipBossPhases : MonoBehaviour {
 				//PHASE START
 				summonSoldiers();
 				summonSoldiers();
-				LeanTween.delayedCall(3f, ()=> {
+				LeanTween.delayedCall(gameObject, 3f, ()=> {
+					if (Phase != 4) return;
 					_laserC.SetActive(true);
 					_laserL.SetActive(true);
 					_laserR.SetActive(true);
@@ -112,7 +113,7 @@ public class GunshipBossPhases : MonoBehaviour {
 				_laserR.SetActive(false);
 				_movement.SetHighGround(true);
 				LeanTween.delayedCall(3f, ()=> {
-					_guns.Activate(true);
+					if (Phase == 5) _guns.Activate(true);
 					if (Phase == 5) {
 						summonSoldiers();
 						summonSoldiers();
@@ -149,7 +150,7 @@ public class GunshipBossPhases : MonoBehaviour {
 				summonSoldiers();
 				_guns.Activate(false);
 
-				LeanTween.delayedCall(3f, ()=> {
+				LeanTween.delayedCall(gameObject, 3f, ()=> {
 					_laserC.SetActive(true);
 					_laserL.SetActive(true);
 					_laserR.SetActive(true);
@@ -172,7 +173,7 @@ public class GunshipBossPhases : MonoBehaviour {
 		LeanTween.delayedCall(0.016f, ()=> {
 			if (this!= null && gameObject != null)
 			{
-				GameObject spawnpart = (GameObject) Instantiate(_spawnParticle, spawnPos, new Quaternion());
+				GameObject spawnpart = (GameObject) Instantiate(_spawnParticle, spawnPos, Quaternion.identity);
 				spawnpart.transform.SetParent(gameObject.transform.parent, false);
 			}
 		});

@@ -115,7 +115,7 @@ public class VisionMesh : MonoBehaviour
 
         for (int i = 0; i <= angleCount; ++i)
         {
-            float curAngle = (arc * 2) / angleCount * (i - 2);
+            float curAngle = arc / angleCount * i;
             Vector2 point = new Vector2(
                 Mathf.Cos((_facing + curAngle - arc * 0.5f) * Mathf.Deg2Rad) * length,
                 Mathf.Sin((_facing + curAngle - arc * 0.5f) * Mathf.Deg2Rad) * length
@@ -150,7 +150,8 @@ public class VisionMesh : MonoBehaviour
             if (apAngleDeg < 0)
                 apAngleDeg += 360;
 
-            bool inSensorAngle = Mathf.Abs(apAngleDeg - _facing) < arc - 6;
+            float angleDiff = Mathf.Abs(apAngleDeg - _facing) % 360;
+            bool inSensorAngle = Mathf.Min(angleDiff, 360 - angleDiff) < arc - 6;
 
             if (inSensorAngle)
             {

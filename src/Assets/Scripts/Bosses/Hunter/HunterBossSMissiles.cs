@@ -135,7 +135,7 @@ public class HunterBossSMissiles : ShootBase
 
         GameObject g = (GameObject)Instantiate(_bulletPrefab, new Vector3(x, y, 0), this.transform.rotation);
         g.transform.SetParent(GameObject.Find("GameStage").transform);
-        g.transform.RotateAroundLocal(Vector3.forward, -90.0f);
+        g.transform.RotateAroundLocal(Vector3.forward, -90.0f * Mathf.Deg2Rad);
         CollisionControl2D ccontrol = g.GetComponent<CollisionControl2D>();
         Bullet bullet = g.GetComponent<Bullet>();
         ccontrol.setUseGravity(false);

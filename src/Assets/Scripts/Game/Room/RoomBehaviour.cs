@@ -383,7 +383,7 @@ public class RoomBehaviour : MonoBehaviour
         LeanTween.delayedCall(0.016f, () => {
             if (this != null && this.gameObject != null)
             {
-                GameObject particle = (GameObject)Instantiate(_spawnParticle, (spawnPos + this.gameObject.transform.position), new Quaternion());
+                GameObject particle = (GameObject)Instantiate(_spawnParticle, (spawnPos + this.gameObject.transform.position), Quaternion.identity);
 
                 particle.transform.SetParent(GameObject.Find("GameStage").transform);
             }
@@ -479,7 +479,7 @@ public class RoomBehaviour : MonoBehaviour
             }
         }
 
-        HasEntranceDoor = true;
+        HasExitDoor = true;
     }
 
     public Vector3 MakeObjectiveLoc(float radius)
@@ -659,7 +659,7 @@ public class RoomBehaviour : MonoBehaviour
 
             Vector2 origin = CenterPosition;
 
-            var hits = Physics2D.RaycastAll(origin, origin + new Vector2(door.x, door.y), 60f, 1 << LayerMask.NameToLayer("Rooms"));
+            var hits = Physics2D.RaycastAll(origin, new Vector2(door.x, door.y), 60f, 1 << LayerMask.NameToLayer("Rooms"));
 
             var crashFlag = false;
 
@@ -1483,7 +1483,7 @@ public class RoomBehaviour : MonoBehaviour
                 Manager.RegenFlag = true;
             }
 
-            if (pos.x == Size.x/2 - 0.5f || pos.x == -Size.x / 2 - 0.5f)
+            if (pos.x == Size.x/2 - 0.5f || pos.x == -Size.x / 2 + 0.5f)
                 return false;
             else
                 return true;

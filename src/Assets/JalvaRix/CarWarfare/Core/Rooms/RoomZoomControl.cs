@@ -91,7 +91,7 @@ public class RoomZoomControl : MonoBehaviour {
 	void Update () {
 		if (_willUpdate && _currentTime <= 0.33f) {
 			_currentTime += Time.deltaTime;
-			float t = _currentTime;
+			float t = Mathf.Min(_currentTime, 0.33f);
 			float d = 0.33f;
 			float _zoomDelta = _targetZoom-_prevZoom;
 			float _zoomBase = _prevZoom;

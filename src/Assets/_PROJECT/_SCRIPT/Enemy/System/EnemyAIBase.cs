@@ -37,12 +37,12 @@ public class EnemyAIBase : MonoBehaviour
         _flightSpeed = DefaultFlight;
         _isFiring = false;
 
-        StartCoroutine(AIUpdateRoutine());
-
         _startPosition = gameObject.transform.position;
 
         MinHeight = _startPosition.y + MinHeight;
         MaxHeight = _startPosition.y + MaxHeight;
+
+        StartCoroutine(AIUpdateRoutine());
 	}
     protected void OnEnable()
     {
@@ -126,6 +126,7 @@ public class EnemyAIBase : MonoBehaviour
 			{				
 				_currentTarget = target.gameObject;
 				resetInRange();
+				break;
 			}
 		}
 	}

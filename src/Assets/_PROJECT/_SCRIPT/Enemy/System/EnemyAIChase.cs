@@ -168,7 +168,6 @@ public class EnemyAIChase : EnemyAIBase
     {
 		if( _lastTarget == null) return;
 
-        _resetTime = 0.2f;
         float currentMx = Mathf.Sign(_walkSpeed);
         float targetMx = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
         
@@ -177,6 +176,7 @@ public class EnemyAIChase : EnemyAIBase
             reverseWalk();
             DebugExtension.DebugCircle(gameObject.transform.position, Vector3.forward, Color.cyan, .33f, 0.16f);
         }
+        _resetTime = 0.2f;
 		
 		if( !IsFlying )
         {

@@ -149,8 +149,6 @@ public class EnemyAIRunaway : EnemyAIBase
 	void jumpRun()
     {
 		if( _lastTarget == null) return;
-		
-        _resetTime = 0.2f;
 
         if (!IsFlying)
         {
@@ -165,6 +163,8 @@ public class EnemyAIRunaway : EnemyAIBase
         {
             reverseWalk();
         }
+
+        _resetTime = 0.2f;
     }
 
     protected void EntityOnHealthDamage()
