@@ -131,6 +131,14 @@ public class BossTests : GameTest
         Assert.True(player.GetHealth() < health);
         Assert.NotEqual(6f, boss.transform.position.x);
 
+        GameObject beam = boss.transform.Find("LaserVariable").gameObject;
+        beam.SetActive(false);
+        Hit(boss, 6, player);                      // 10/30: the beam 2 s later, unless
+        Hit(boss, 4, player);                      // 6/30: the turret's last phase comes first
+        Assert.Equal(6, phases.Phase);
+        Host.RunSeconds(2.1f);
+        Assert.False(beam.activeSelf);
+
         AssertDeathDrops(boss, player);
     }
 

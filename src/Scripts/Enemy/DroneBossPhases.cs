@@ -62,9 +62,9 @@ public class DroneBossPhases : MonoBehaviour
 			_forcefield.Activate(true);
 			_laser.Activate(false);
 			summonDrones();
-			LeanTween.delayedCall(1.5f, () => 
+			LeanTween.delayedCall(gameObject, 1.5f, () => 
 			{
-				_allDir.Activate(true);
+				if(Phase==4) _allDir.Activate(true);
 			});
 			Phase++;
 		}
@@ -74,8 +74,9 @@ public class DroneBossPhases : MonoBehaviour
 			_forcefield.Activate(true);
 			_laser.Cooldown = 1.5f;
 			_laser.Burst = 4;
-			LeanTween.delayedCall(2, () => 
+			LeanTween.delayedCall(gameObject, 2, () => 
 			{
+				if(Phase!=5) return;
 				_beam.SetActive(true);
 				_laser.Activate(true);
 			});

@@ -54,8 +54,8 @@ public class XFemaleBossPhases : MonoBehaviour {
 			_movement.RangeToTarget = 4;
 			_movement.WillFollow = true;
 			_movement.WillRun = false;
-			LeanTween.delayedCall (2f, () => {
-				_slash.Activate(true);
+			LeanTween.delayedCall (gameObject, 2f, () => {
+				if (Phase == 2) _slash.Activate(true);
 			});
 		}
 		if (Phase == 2 && _entity.GetPercHealth () <= 0.60f) {
@@ -67,8 +67,8 @@ public class XFemaleBossPhases : MonoBehaviour {
 			_movement.RangeToTarget = 6;
 			_slash.Activate(false);
 			//Boomerang Lance
-			LeanTween.delayedCall (2f, () => {
-				_boomerang.Activate(true);
+			LeanTween.delayedCall (gameObject, 2f, () => {
+				if (Phase == 3) _boomerang.Activate(true);
 			});
 		}
 		if (Phase == 3 && _entity.GetPercHealth () <= 0.33333334f) {
@@ -80,7 +80,7 @@ public class XFemaleBossPhases : MonoBehaviour {
 			_movement.WillFollow = true;
 			_movement.WillRun = false;
 			_boomerang.Activate(false);
-			LeanTween.delayedCall (2f, () => {
+			LeanTween.delayedCall (gameObject, 2f, () => {
 				_slash.Activate(true);
 				_kunai.Activate(true);
 			});

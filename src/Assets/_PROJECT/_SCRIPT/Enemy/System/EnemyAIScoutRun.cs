@@ -210,8 +210,6 @@ public class EnemyAIScoutRun : EnemyAIBase
     void jumpRun()
     {
 		if(_lastTarget == null) return;
-		
-        _resetTime = 0.2f;
         
         if( !IsFlying )
         {
@@ -226,6 +224,8 @@ public class EnemyAIScoutRun : EnemyAIBase
         {
             reverseWalk();
         }
+
+        _resetTime = 0.2f;
     }
 
     protected void EntityOnHealthDamage()
