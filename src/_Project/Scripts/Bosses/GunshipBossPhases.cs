@@ -62,8 +62,8 @@ public class GunshipBossPhases : MonoBehaviour {
 			if (_entity.GetPercHealth() <= phaseChange) {
 				_movement.SetHighGround(true);
 				LeanTween.delayedCall(3f, ()=> {
-					if (Phase == 3) _guns.Activate(true);
 					if (Phase == 3) {
+						_guns.Activate(true);
 						summonSoldiers();
 						summonSoldiers();
 					}
@@ -113,8 +113,8 @@ public class GunshipBossPhases : MonoBehaviour {
 				_laserR.SetActive(false);
 				_movement.SetHighGround(true);
 				LeanTween.delayedCall(3f, ()=> {
-					if (Phase == 5) _guns.Activate(true);
 					if (Phase == 5) {
+						_guns.Activate(true);
 						summonSoldiers();
 						summonSoldiers();
 					}
