@@ -281,7 +281,7 @@ public class CollisionControl2D : MonoBehaviour
             rayOffset += Vector2.right * (_vRaySpacing * i + velocity.x);
 
             _boxCollider.enabled = false;
-            RaycastHit2D hit2       = Physics2D.Raycast(rayOffset, 
+            RaycastHit2D hit        = Physics2D.Raycast(rayOffset, 
                                                         Vector2.up * _dirY, 
                                                         _rayLength, 
                                                         (int)CollisionMask);
@@ -290,7 +290,6 @@ public class CollisionControl2D : MonoBehaviour
             Debug.DrawRay(rayOffset,
                           Vector2.up * _rayLength * _dirY,
                           Color.red);
-            RaycastHit2D hit = hit2;
 
             if (hit.collider == null)
             {
@@ -394,7 +393,7 @@ public class CollisionControl2D : MonoBehaviour
             rayOffset += Vector2.up * (_hRaySpacing * i);
 
             _boxCollider.enabled = false;
-            RaycastHit2D hit2       = Physics2D.Raycast(rayOffset, 
+            RaycastHit2D hit        = Physics2D.Raycast(rayOffset, 
                                                         Vector2.right * _dirX, 
                                                         _rayLength, 
                                                         (int)CollisionMask);
@@ -403,7 +402,6 @@ public class CollisionControl2D : MonoBehaviour
             Debug.DrawRay(rayOffset,
                           Vector2.right * _rayLength * _dirX,
                           Color.red);
-            RaycastHit2D hit = hit2;
 
             if (hit.collider == null)
             {
@@ -537,13 +535,11 @@ public class CollisionControl2D : MonoBehaviour
             Vector2 rayOffset = _raycastOrigins.botLeft;
             rayOffset        += Vector2.right * (_vRaySpacing * i);
             _boxCollider.enabled = false;
-            RaycastHit2D hit2 = Physics2D.Raycast(rayOffset, 
+            RaycastHit2D hit = Physics2D.Raycast(rayOffset, 
                                         Vector2.up * -1.0f, 
                                         1.0f, // the ray skin length
                                         (int)CollisionMask);
             _boxCollider.enabled = true;
-
-            RaycastHit2D hit = hit2;
 
             if (hit.collider != null && hit.collider.gameObject == gameObject)
             {
