@@ -32,15 +32,15 @@ public class MechBossTrackingShot : ShootBase {
         _particleBlast = AssetManager.Instance.Load("Particles/GalakZ/EnemyBulletExp");
 
         if (!GameManager.Instance.GameStarted) {
-			var obj = (UnityEngine.GameObject) UnityEngine.Object.Instantiate (_particleShoot);
-			UnityEngine.GameObject.Destroy (obj.GetComponent<AudioSource> ());
-			UnityEngine.GameObject.Destroy (obj, 0.016f);
-			var obj2 = (UnityEngine.GameObject) UnityEngine.Object.Instantiate (_particleHit);
-			UnityEngine.GameObject.Destroy (obj2.GetComponent<AudioSource> ());
-			UnityEngine.GameObject.Destroy (obj2, 0.016f);
-            var obj3 = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(_particleBlast);
-            UnityEngine.GameObject.Destroy(obj3.GetComponent<AudioSource>());
-            UnityEngine.GameObject.Destroy(obj3, 0.016f);
+			var shootParticle = (UnityEngine.GameObject) UnityEngine.Object.Instantiate (_particleShoot);
+			UnityEngine.GameObject.Destroy (shootParticle.GetComponent<AudioSource> ());
+			UnityEngine.GameObject.Destroy (shootParticle, 0.016f);
+			var hitParticle = (UnityEngine.GameObject) UnityEngine.Object.Instantiate (_particleHit);
+			UnityEngine.GameObject.Destroy (hitParticle.GetComponent<AudioSource> ());
+			UnityEngine.GameObject.Destroy (hitParticle, 0.016f);
+            var blastParticle = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(_particleBlast);
+            UnityEngine.GameObject.Destroy(blastParticle.GetComponent<AudioSource>());
+            UnityEngine.GameObject.Destroy(blastParticle, 0.016f);
         }
 	}
 
