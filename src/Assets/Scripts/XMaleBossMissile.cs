@@ -150,7 +150,7 @@ public class XMaleBossMissile : ShootBase
     {
         Collider2D[] overlaps = Physics2D.OverlapCircleAll(
             new Vector2(bullet.transform.position.x, bullet.transform.position.y),
-            (float)_aoe, TargetFunctions.getTargetMask(gameObject)
+            _aoe, TargetFunctions.getTargetMask(gameObject)
         );
         foreach (Collider2D c in overlaps)
         {

@@ -164,7 +164,7 @@ public class ShotgunShoot : ShootBase
 
                 GameObject _particle = (GameObject)Instantiate(_particleHit, gameObject.transform.position, gameObject.transform.rotation);
                 _particle.transform.SetParent(collider.transform);
-                _particle.transform.localPosition = (Vector2)TargetFunctions.getSpriteOffset(collider.gameObject);
+                _particle.transform.localPosition = TargetFunctions.getSpriteOffset(collider.gameObject);
                 _particle.name = "BulletDestroyParticle";
                 ParticleSystem _ps = _particle.GetComponent<ParticleSystem>();
                 ModifyImpact(_ps);

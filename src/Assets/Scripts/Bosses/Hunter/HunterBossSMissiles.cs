@@ -98,7 +98,7 @@ public class HunterBossSMissiles : ShootBase
         enemyX = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
         enemyY = _spriteOffset.y + origin.y;
 
-        GameObject destr = (GameObject)GameObject.Instantiate(_particleShoot) as GameObject;
+        GameObject destr = (GameObject)GameObject.Instantiate(_particleShoot);
         destr.transform.SetParent(gameObject.transform);
         destr.transform.localPosition = new Vector3(enemyX, enemyY);
         destr.name = "EnemyShootParticle";

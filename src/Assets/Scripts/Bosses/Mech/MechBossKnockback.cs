@@ -89,7 +89,7 @@ public class MechBossKnockback : ShootBase
                     collider.GetComponent<CharControl>().AddKnockback(0.7f);
                 }
 
-                GameObject destr = (GameObject)GameObject.Instantiate(_particleHit, collider.gameObject.transform.position, new Quaternion()) as GameObject;
+                GameObject destr = (GameObject)GameObject.Instantiate(_particleHit, collider.gameObject.transform.position, new Quaternion());
                 destr.transform.SetParent(GameObject.Find("GameStage").transform);
                 destr.name = "BulletDestroyParticle";
                 ParticleSystem destrPar = destr.GetComponent<ParticleSystem>();
