@@ -164,11 +164,11 @@ public class XFemaleBossSlash : ShootBase {
 
 
 	void shadowBullet(Bullet bullet) {
-		GameObject shield = new GameObject();
-		shield.transform.SetParent(GameObject.Find("GameStage").transform);
-		shield.name = "LucyShadow";
-		shield.transform.position = bullet.gameObject.transform.position;
-		SpriteRenderer sr = shield.AddComponent<SpriteRenderer>();
+		GameObject shadow = new GameObject();
+		shadow.transform.SetParent(GameObject.Find("GameStage").transform);
+		shadow.name = "LucyShadow";
+		shadow.transform.position = bullet.gameObject.transform.position;
+		SpriteRenderer sr = shadow.AddComponent<SpriteRenderer>();
 		SpriteRenderer sh = bullet.gameObject.GetComponent<SpriteRenderer>();
 		sr.sprite = sh.sprite;
 		sr.color = sh.color;
@@ -181,9 +181,9 @@ public class XFemaleBossSlash : ShootBase {
 		sr.sortingOrder = sh.sortingOrder;
 		sr.material = AssetManager.Instance.LoadMaterial("Particles/GalakZ/glow");
 	
-		LeanTween.scale(shield, (Vector2)(sr.transform.localScale + new Vector3(0.15f, 0.15f)), 0.5f);
+		LeanTween.scale(shadow, (Vector2)(sr.transform.localScale + new Vector3(0.15f, 0.15f)), 0.5f);
 		StartCoroutine (fadeColor (sr));
-		Destroy(shield, 1.1f);
+		Destroy(shadow, 1.1f);
 	} 
 
 
