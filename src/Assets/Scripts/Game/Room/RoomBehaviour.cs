@@ -1163,7 +1163,7 @@ public class RoomBehaviour : MonoBehaviour
 
         List<int> heightRand = new List<int>();
 
-        bool fourFlag;
+        bool floorFlag;
 
         for (int i = 0; i < Size.x - 2; i++)
         {
@@ -1190,16 +1190,16 @@ public class RoomBehaviour : MonoBehaviour
             heightRand[i] = Mathf.Min(heightRand[i], heightRand[i + 1]);
         }
 
-        fourFlag   = UnityEngine.Random.Range(0f, 1f) < 0.35f;
+        floorFlag   = UnityEngine.Random.Range(0f, 1f) < 0.35f;
         bool generated = false;
 
         for (int i = 3; i < heightRand.Count - 3 && i < 7; i++)
         {
             if (heightRand[i] == 0)
                 continue;
-            Vector3 Pos = new Vector3(i - half.x + 0.5f, fourFlag ? -half.y + 1.4f : half.y - 1.4f);
+            Vector3 Pos = new Vector3(i - half.x + 0.5f, floorFlag ? -half.y + 1.4f : half.y - 1.4f);
             Vector2 offset = new Vector2(this.gameObject.transform.position.x, this.gameObject.transform.position.y);
-            RaycastHit2D cast = Physics2D.Raycast(new Vector2(Pos.x, Pos.y) + offset, fourFlag? Vector2.down : Vector2.up, 1, 
+            RaycastHit2D cast = Physics2D.Raycast(new Vector2(Pos.x, Pos.y) + offset, floorFlag? Vector2.down : Vector2.up, 1, 
                                 1 << LayerMask.NameToLayer("Obstacles") | 1 << LayerMask.NameToLayer("Cover"));
 
             Debug.DrawRay(Pos, Vector2.up);
@@ -1213,7 +1213,7 @@ public class RoomBehaviour : MonoBehaviour
                 go.transform.localPosition = Pos;
                 go.GetComponentInChildren<ObstacleDamage>().Damage = 10;
 
-                if (!fourFlag)
+                if (!floorFlag)
                 {
                     go.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
                 }
@@ -1339,7 +1339,7 @@ public class RoomBehaviour : MonoBehaviour
 
         List<int> heightRand = new List<int>();
 
-        bool fourFlag;
+        bool floorFlag;
 
         for (int i = 0; i < Size.x - 2; i++)
         {
@@ -1381,7 +1381,7 @@ public class RoomBehaviour : MonoBehaviour
             heightRand[i] = Mathf.Min(heightRand[i], heightRand[i + 1]);
         }
 
-        fourFlag   = UnityEngine.Random.Range(0f, 1f) < 0.5f;
+        floorFlag   = UnityEngine.Random.Range(0f, 1f) < 0.5f;
         int delay = UnityEngine.Random.Range(3, 7);
         bool generated = false;
 
@@ -1389,9 +1389,9 @@ public class RoomBehaviour : MonoBehaviour
         {
             if (heightRand[i] == 0)
                 continue;
-            Vector3 Pos = new Vector3(i - half.x + 0.5f, fourFlag ? -half.y + 1.4f : half.y - 1.4f);
+            Vector3 Pos = new Vector3(i - half.x + 0.5f, floorFlag ? -half.y + 1.4f : half.y - 1.4f);
             Vector2 offset = new Vector2(this.gameObject.transform.position.x, this.gameObject.transform.position.y);
-            RaycastHit2D cast = Physics2D.Raycast(new Vector2(Pos.x, Pos.y) + offset, fourFlag? Vector2.down : Vector2.up, 1, 
+            RaycastHit2D cast = Physics2D.Raycast(new Vector2(Pos.x, Pos.y) + offset, floorFlag? Vector2.down : Vector2.up, 1, 
                                 1 << LayerMask.NameToLayer("Obstacles") | 1 << LayerMask.NameToLayer("Cover"));
 
             Debug.DrawRay(Pos, Vector2.up);
@@ -1402,7 +1402,7 @@ public class RoomBehaviour : MonoBehaviour
                 go.name = "Laser Trap";
                 go.transform.SetParent(this.gameObject.transform);
 
-                if (!fourFlag)
+                if (!floorFlag)
                 {
                     go.transform.localEulerAngles = new Vector3(0f, 0f, -90f);
                     go.transform.localPosition = Pos + new Vector3(0f,0.1f,0f);
