@@ -68,9 +68,9 @@ public class ProjectorBehaviour : MonoBehaviour {
 	
 	void FixedUpdate () {
 		if(!_didDetect) {
-			Collider2D leo = Physics2D.OverlapCircle(gameObject.transform.position, DetectRadius, 1 << LayerMask.NameToLayer("Players"));
-			if(leo != null) {
-				_player = leo.gameObject;
+			Collider2D hit = Physics2D.OverlapCircle(gameObject.transform.position, DetectRadius, 1 << LayerMask.NameToLayer("Players"));
+			if(hit != null) {
+				_player = hit.gameObject;
 				_didDetect = true;
 				_body.GetComponent<Animator>().enabled = true;
 				animateVisible(true);
