@@ -32,10 +32,10 @@ public class DailyBoostHandler : MonoBehaviour
 			gameObject.SetActive(false);
 		}
 		LeanTween.delayedCall(gameObject, 0.032f, () => {
-			string doors = " Games";
+			string games = " Games";
 			if (DailyManager.Instance.GetRemainingGameBoosts() == 1)
-				doors = " Game";
-			gameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = LocalizableText.getLocalTextAt("button_coinboost") + "\nFor the next " + DailyManager.Instance.GetRemainingGameBoosts() + doors;
+				games = " Game";
+			gameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = LocalizableText.getLocalTextAt("button_coinboost") + "\nFor the next " + DailyManager.Instance.GetRemainingGameBoosts() + games;
 			
 			gameObject.GetComponent<UnityEngine.UI.Button>().interactable = false;
 			Destroy(gameObject.GetComponent<GenericButton>());
