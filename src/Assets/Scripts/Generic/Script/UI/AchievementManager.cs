@@ -34,7 +34,7 @@ public class AchievementManager
         {
             for(int i = 0; i < tiers.Count; i++)
             {
-                if(progress <= (int)tiers[i])
+                if(progress <= tiers[i])
                     return tiers[i];
             }
             return tiers[tiers.Count - 1];
@@ -199,15 +199,15 @@ public class AchievementManager
 
         for(int i2 = 0; i2 < data.tiers.Count; i2++)
         {
-           if(data.progress == (int)data.tiers[i2])
+           if(data.progress == data.tiers[i2])
             {
                 didAchieve = true;
-                _pendingRewards += (int)data.rewards[i2];
+                _pendingRewards += data.rewards[i2];
                 break;
             }
         }
 
-        bool didProgress = data.progress % 10 == 0 && data.progress < (int)data.tiers[data.tiers.Count-1];
+        bool didProgress = data.progress % 10 == 0 && data.progress < data.tiers[data.tiers.Count-1];
 
         if(didProgress || didAchieve)
 
@@ -229,7 +229,7 @@ public class AchievementManager
 
         for(int j = 0; j < data.tiers.Count; j++)
         {
-            if(data.progress < (int)data.tiers[j])
+            if(data.progress < data.tiers[j])
             {
                 pref.transform.Find("Coins").GetComponent<Text>().text = data.rewards[j] + "";
                 pref.transform.Find("Progress").GetComponent<Text>().text = data.progress + "/" + data.tiers[j];
