@@ -187,22 +187,22 @@ public class AchievementManager
         _pendingRewards = 0;
     }
 
-    public void AddAchievementCounter(string id, int i)
+    public void AddAchievementCounter(string id, int amount)
     {
         AchievementData data = _achievements[id];
         
-        data.progress += i;
+        data.progress += amount;
 
         _achievements[id] = data;
 
         bool didAchieve = false;
 
-        for(int i2 = 0; i2 < data.tiers.Count; i2++)
+        for(int i = 0; i < data.tiers.Count; i++)
         {
-           if(data.progress == data.tiers[i2])
+           if(data.progress == data.tiers[i])
             {
                 didAchieve = true;
-                _pendingRewards += data.rewards[i2];
+                _pendingRewards += data.rewards[i];
                 break;
             }
         }
