@@ -132,7 +132,7 @@ public class CharacterScrollerHandler : MonoBehaviour
 			gameObject.GetComponent<CarouselFilmLayer>().SnapToIndex(LastSelectedChar);
 		}
 
-		if ((bool)_content.GetComponent<ListPositionCtrl>())
+		if (_content.GetComponent<ListPositionCtrl>())
 		{
 			ButtonSelect(LastSelectedChar);
 			
