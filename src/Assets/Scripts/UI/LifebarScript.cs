@@ -45,8 +45,8 @@ public class LifebarScript : MonoBehaviour {
     public void Init()
     {
         //init stats
-        ((GameObject)_aSH.transform.Find("Shield").gameObject).SetColor(000, 255, 255, 255);
-        ((GameObject)_aHP.transform.Find("HP").gameObject).SetColor(255, 000, 000, 255);
+        _aSH.transform.Find("Shield").gameObject.SetColor(000, 255, 255, 255);
+        _aHP.transform.Find("HP").gameObject.SetColor(255, 000, 000, 255);
 
         gameObject.SetScale(1f, 1f, 1f);
         SetVisible(false);
