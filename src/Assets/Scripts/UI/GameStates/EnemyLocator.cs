@@ -75,9 +75,9 @@ public class EnemyLocator : MonoBehaviour
 
     Vector2 edgeOfView(Vector2 rect, float deg)
     {
-        float PI = 3.1415927f;
+        float PI = Mathf.PI;
         float twoPI = PI * 2;
-        float rad = 0.0174532925f * deg;
+        float rad = Mathf.Deg2Rad * deg;
 
         while (rad < -PI) rad += twoPI;
         while (rad > PI) rad -= twoPI;
