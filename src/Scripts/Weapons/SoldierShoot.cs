@@ -118,10 +118,10 @@ public class SoldierShoot : ShootBase {
 		tx = _currentTarget.transform.position.x + offset.x;
 		ty = _currentTarget.transform.position.y + offset.y;
 		angle = Mathf.Atan2(ty - y, tx - x);
-		float flag = Mathf.Sign(Mathf.Cos(angle));
-		_clampedAngle = flag>0? Mathf.Floor(Mathf.Rad2Deg*angle/45f) : Mathf.Ceil(Mathf.Rad2Deg*angle/45f);
+		float sign = Mathf.Sign(Mathf.Cos(angle));
+		_clampedAngle = sign>0? Mathf.Floor(Mathf.Rad2Deg*angle/45f) : Mathf.Ceil(Mathf.Rad2Deg*angle/45f);
 		_clampedAngle *= 45f;
-		if(flag>0) {
+		if(sign>0) {
 			_clampedAngle = Mathf.Max(-45f, _clampedAngle);
 			_clampedAngle = Mathf.Min(45f, _clampedAngle);
 		} else {
