@@ -99,9 +99,9 @@ public class AlarmDroneShoot : ShootBase
         Vector2 vec = TargetFunctions.getSpriteOffset(_currentTarget);
         float xTarget = _currentTarget.transform.position.x + vec.x;
         float yTarget = _currentTarget.transform.position.y + vec.y;
-        float deg = Mathf.Atan2(yTarget - yIndicator, xTarget - xIndicator);
+        float angle = Mathf.Atan2(yTarget - yIndicator, xTarget - xIndicator);
 
-        xIndicator = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(deg));
+        xIndicator = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
         yIndicator = _spriteOffset.y + origin.y;
 
 		var shootObj = Instantiate(_particleShoot) as GameObject;
