@@ -380,12 +380,12 @@ public class Entity : MonoBehaviour, IPreloadable
 
         float prevY = gameObject.transform.position.y;
 
-        var hasPlayers = GameObject.FindGameObjectsWithTag("Player").Length == 0 && prevTag == "Player";
+        var noPlayersLeft = GameObject.FindGameObjectsWithTag("Player").Length == 0 && prevTag == "Player";
         var isBoss = gameObject.GetComponent<BossDeathDrops>() != null;
 
         Action callback = () => 
         {
-            if(hasPlayers)
+            if(noPlayersLeft)
             {
                 var v = transform.gameObject.transform.position;
                 v.y = prevY;
