@@ -15,8 +15,8 @@ public partial class PopupMovieSounds : MonoBehaviour
 	{
 		List<AudioClip> clips = _soundsPerFrame [(int)clip.currentFrameNumber];
 
-		foreach (AudioClip clip2 in clips) {
-			AudioManager.Instance.PlayOneShot (clip2, 1.0f);
+		foreach (AudioClip sound in clips) {
+			AudioManager.Instance.PlayOneShot (sound, 1.0f);
 		}
 	}
 }
