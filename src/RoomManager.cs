@@ -159,14 +159,14 @@ public class RoomManager : MonoBehaviour {
 			}
 
 		} while(i < max);
-		int j1 = 0;
+		int roomNumber = 0;
 		foreach (GameObject go in RoomList) {
 			RoomBehaviour rb = go.GetComponent<RoomBehaviour> ();
 			rb.MakeWalls ();
 		}
 		foreach (GameObject go in RoomList) { 
-			j1++;
-			go.gameObject.name = "ROOM_" + j1;
+			roomNumber++;
+			go.gameObject.name = "ROOM_" + roomNumber;
 			go.GetComponent<RoomBehaviour> ().CleanUpHangingWalls ();
 			go.GetComponent<RoomBehaviour> ().MakeDestructibles (false);
 			go.GetComponent<RoomBehaviour> ().MakeCrates ();
