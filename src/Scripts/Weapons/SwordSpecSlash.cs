@@ -77,7 +77,7 @@ public class SwordSpecSlash : ShootBase {
 		x = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
 		y = _spriteOffset.y + origin.y;
 		
-		GameObject particle = (GameObject)Instantiate(_particleShoot) as GameObject;
+		GameObject particle = (GameObject)Instantiate(_particleShoot);
 		particle.transform.SetParent(base.gameObject.transform);
 		particle.transform.localPosition = new Vector3(x,y);
 		particle.name = "EnemyShootParticle";
