@@ -130,14 +130,14 @@ public class PickUpExit : PickUpBase {
 			// Level 3-7-11-15-19-23
 			if((GameManager.Instance.CurrentLevel + 1) % 4 == 0)
 			{
-				PowerUpScreenHandler powerHandler = GameObject.Find("CanvasUI").GetComponent<PowerUpScreenHandler>() as PowerUpScreenHandler;
+				PowerUpScreenHandler powerHandler = GameObject.Find("CanvasUI").GetComponent<PowerUpScreenHandler>();
 				powerHandler.ShowPopUp(_owner, true);
 			}
 			else
 			{
 				if(SaveManager.WebDemoMode && GameManager.Instance.CurrentLevel == 5)
 				{
-					GameOverHandler gameOver = GameObject.Find("CanvasUI").GetComponent<GameOverHandler>() as GameOverHandler;
+					GameOverHandler gameOver = GameObject.Find("CanvasUI").GetComponent<GameOverHandler>();
 					gameOver.OpenPopup(_owner);
 				}
 				else
@@ -148,7 +148,7 @@ public class PickUpExit : PickUpBase {
 		}
 		else if(GameManager.Instance.Mode == GameMode.CAMPAIGN)
 		{
-			PostStoryHandler postStory = GameObject.Find("CanvasUI").GetComponent<PostStoryHandler>() as PostStoryHandler;
+			PostStoryHandler postStory = GameObject.Find("CanvasUI").GetComponent<PostStoryHandler>();
 			postStory.OpenPopup(_owner, true);
 		}
 		else if(GameManager.Instance.Mode == GameMode.BOSSRUSH)
