@@ -24,7 +24,7 @@ public class DroneBossLaser : ShootBase
 	protected override void preloadVirtual ()
 	{
 		_spriteBullet = null;
-		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/projectile_blue2/Sniper_Bullet") as RuntimeAnimatorController;
+		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/projectile_blue2/Sniper_Bullet");
 		_fireAudio = AssetManager.Instance.Load("Audio/alienshoot") as AudioClip;
 		_hitAudio = AssetManager.Instance.Load("Audio/alienshoot_hit") as AudioClip;
 		

@@ -26,7 +26,7 @@ public class GunshipBossGuns : ShootBase
 	protected override void preloadVirtual ()
 	{
 		_spriteBullet = null;
-		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/projectile_green/Rifle_Bullet") as RuntimeAnimatorController;
+		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/projectile_green/Rifle_Bullet");
 		_fireAudio = AssetManager.Instance.Load("Audio/alienshoot") as AudioClip;
 		_hitAudio = AssetManager.Instance.Load("Audio/alienshoot_hit") as AudioClip;
 		

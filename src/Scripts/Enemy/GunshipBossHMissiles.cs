@@ -21,7 +21,7 @@ public class GunshipBossHMissiles : ShootBase
 
 		_particleShoot = AssetManager.Instance.Load("Particles/EnemyShoot");
 
-		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/boss_missile/boss_missile") as RuntimeAnimatorController;
+		_bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/boss_missile/boss_missile");
 
 		if(!GameManager.Instance.GameStarted)
 		{
