@@ -45,7 +45,7 @@ public class AlarmDroneShoot : ShootBase
     {
         base.Start();
 
-        Damage += (int)(GameManager.Instance.AlarmLevel * 5);
+        Damage += GameManager.Instance.AlarmLevel * 5;
         Entity e = gameObject.GetComponent<Entity>();
         e.health += (int)(Mathf.Floor(GameManager.Instance.LevelScale() / 3f) * 3);
         e = gameObject.GetComponent<Entity>();
