@@ -31,10 +31,10 @@ public class PickUpExit : PickUpBase {
 			return;
 		}
 
-		GameObject[] List = GameObject.FindGameObjectsWithTag("Enemy");
+		GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
 		Collider2D playerHit = Physics2D.OverlapCircle(transform.position, 5.0f, 1 << LayerMask.NameToLayer("Players"));
 		
-		bool willKill = GameManager.Instance.Mode != GameMode.BOSSRUSH || List.Length == 0;
+		bool willKill = GameManager.Instance.Mode != GameMode.BOSSRUSH || enemies.Length == 0;
 
 		Collider2D hit = playerHit;
 
