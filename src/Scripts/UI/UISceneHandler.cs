@@ -54,7 +54,7 @@ public class UISceneHandler : MonoBehaviour
 		GameManager.Instance.StartNewBossGame();
 	}
 
-	// The billing and games services stand-ins start with their first use
+	// The billing and games services start with their first use
 	public void InitializeServices()
 	{
 		Trace.Log("SERVICES IAP " + IAPManager.Instance.HasInitialized() + ", GAMES " + (GamesServicesManager.Instance != null));
