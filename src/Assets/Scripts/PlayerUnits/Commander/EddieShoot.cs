@@ -4,13 +4,13 @@ using System.Collections.Generic;
 public class EddieShoot : ShootBase
 {
     private Object _particleHit;
-    private Sprite aau;
+    private Sprite _spriteBullet;
     private Dictionary<Bullet, int> _bounces = new Dictionary<Bullet, int>();
     private Dictionary<Bullet, bool> _returning = new Dictionary<Bullet, bool>();
 
     protected override void preloadVirtual()
     {
-        aau = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "orb");
+        _spriteBullet = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "orb");
         _fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/missile");
         _hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/missile_hit");
         _impactMaterial = AssetManager.Instance.LoadMaterial("Particles/asset_eddy_impact");
@@ -98,7 +98,7 @@ public class EddieShoot : ShootBase
 
     protected override void modifyBullet(GameObject bullet)
     {
-        bullet.GetComponent<SpriteRenderer>().sprite = aau;
+        bullet.GetComponent<SpriteRenderer>().sprite = _spriteBullet;
         Bullet bulletRef = bullet.GetComponent<Bullet>();
         bulletRef.ParticleSmoke.Stop();
         bulletRef.ParticleSmoke.Clear();

@@ -3,14 +3,14 @@ using UnityEngine;
 public class TronShoot : ShootBase
 {
 	Object _particleHit;
-	private Sprite aau;
+	private Sprite _spriteBullet;
 
 	override protected void preloadVirtual()
 	{
 		_fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/missile");
 		_hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/missile_hit");
 
-		aau = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "projectile_tron");
+		_spriteBullet = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "projectile_tron");
 
 		_impactMaterial = AssetManager.Instance.LoadMaterial("Particles/asset_tank_impact");
 		_particleHit = AssetManager.Instance.Load("Particles/AlienImpact");
@@ -88,7 +88,7 @@ public class TronShoot : ShootBase
 
 		Bullet bulletScript = bullet.GetComponent<Bullet>();
 		bulletScript.SpriteAngle = -90f;
-		bulletScript.SprRenderer.sprite = aau;
+		bulletScript.SprRenderer.sprite = _spriteBullet;
 
 		ParticleSystem ps = bulletScript.ParticleSmoke;
 
