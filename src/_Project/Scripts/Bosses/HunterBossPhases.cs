@@ -42,7 +42,7 @@ public class HunterBossPhases : MonoBehaviour {
 		var phaseChange = 26f / 30f;
 		if (Phase == 1) {
 			//Change Direction
-			float x = 0.017453292f * GOMacros.getAngleTo(gameObject, bullet.gameObject);
+			float x = Mathf.Deg2Rad * GOMacros.getAngleTo(gameObject, bullet.gameObject);
 			gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(x)) < 0;
 			
 			if (_entity.GetPercHealth() <= phaseChange) {
@@ -160,7 +160,7 @@ public class HunterBossPhases : MonoBehaviour {
 	private void EntityOnShieldDamage(Bullet bullet) {
 		if (Phase == 1) {
 			//Change Direction
-			float x = 0.017453292f * GOMacros.getAngleTo(gameObject, bullet.gameObject);
+			float x = Mathf.Deg2Rad * GOMacros.getAngleTo(gameObject, bullet.gameObject);
 			gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(x)) < 0;
 		}
 	}
