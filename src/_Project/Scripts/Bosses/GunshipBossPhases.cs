@@ -194,9 +194,9 @@ public class GunshipBossPhases : MonoBehaviour {
 				
 				soldier.GetComponent<CollisionControl2D>().AddVelocity(new Vector3(0, -1));
 				
-				var info2 = soldier.GetComponent<EnemyAIBase>();
-				if (info2 != null) {
-					info2.SetCurrentTarget(_guns.GetCurrentTarget());
+				var ai = soldier.GetComponent<EnemyAIBase>();
+				if (ai != null) {
+					ai.SetCurrentTarget(_guns.GetCurrentTarget());
 				}
 
 				GameManager.Instance.CurrentLevel = levelSave;

@@ -149,9 +149,9 @@ public class HunterBossPhases : MonoBehaviour {
 				}
 				
 				//Target the same target as the boss hunter
-				var info2 = hunt.GetComponent<EnemyAIBase>();
-				if(info2 != null) {
-					info2.SetCurrentTarget(_guns.GetCurrentTarget());
+				var ai = hunt.GetComponent<EnemyAIBase>();
+				if(ai != null) {
+					ai.SetCurrentTarget(_guns.GetCurrentTarget());
 				}
 			}
 		});
