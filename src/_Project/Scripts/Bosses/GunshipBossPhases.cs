@@ -208,8 +208,8 @@ public class GunshipBossPhases : MonoBehaviour {
 	public void EntityOnDeath() {
 		LeanTween.moveLocalY(gameObject.transform.Find("Armature").gameObject, 1.75f, 0.125f);
 
-		var z = gameObject.GetComponentsInChildren<ObstacleMove>();
-		foreach (var obstacle in z) {
+		var obstacles = gameObject.GetComponentsInChildren<ObstacleMove>();
+		foreach (var obstacle in obstacles) {
 			Destroy(obstacle.gameObject);
 		}
 		Destroy(_laserC);
