@@ -87,18 +87,18 @@ public class HunterBossMovement : MonoBehaviour {
 		
 		_currentPos = _rigidBody.position;
 
-		float vertical = dist - RangeToTarget;
-		if((RunX && vertical < 0) || (FollowX && vertical > 0)) {
-			_currentPos.x += (vertical * Mathf.Cos(angle)) * Speed;
-			_currentPos.y += (vertical * Mathf.Sin(angle)) * Speed;
+		float rangeDiff = dist - RangeToTarget;
+		if((RunX && rangeDiff < 0) || (FollowX && rangeDiff > 0)) {
+			_currentPos.x += (rangeDiff * Mathf.Cos(angle)) * Speed;
+			_currentPos.y += (rangeDiff * Mathf.Sin(angle)) * Speed;
 		}
 
-		float horizontal = targetY - _currentPos.y;
+		float diffY = targetY - _currentPos.y;
 		if(FollowY) {
-			_currentPos.y += horizontal * Speed;
+			_currentPos.y += diffY * Speed;
 		}
 		else if(RunY) {
-			_currentPos.y -= horizontal * Speed;
+			_currentPos.y -= diffY * Speed;
 		}
 
 		_currentPos.x = Mathf.Clamp(_currentPos.x, BoundMinX, BoundMaxX);
