@@ -234,9 +234,9 @@ public class RoomManager : MonoBehaviour {
 
 		GameObject room = new GameObject();
 		room.AddComponent<RoomBehaviour> ();
-		GameObject water = new GameObject();
-		water.name = "Static";
-		water.transform.SetParent (room.transform);
+		GameObject stat = new GameObject();
+		stat.name = "Static";
+		stat.transform.SetParent (room.transform);
 		return room;
 	}
 	public void MakeStageAssets (int i) {
